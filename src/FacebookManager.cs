@@ -38,7 +38,7 @@ public class FacebookManager : MonoBehaviour
             // Take(1) removes the loading entry on the first login outcome, whether success,
             // failure or cancel. The subscription is made before fb.Login so that an event raised
             // at once is not missed.
-            fb.FacebookEvents.Where((UniRx.Tuple<FacebookEvent, object> e) => e.Item1 == FacebookEvent.LOGIN || e.Item1 == FacebookEvent.LOGIN_FAILED || e.Item1 == FacebookEvent.LOGIN_CANCELLED).Take(1).Subscribe(delegate
+            fb.FacebookEvents.Where((Tuple<FacebookEvent, object> e) => e.Item1 == FacebookEvent.LOGIN || e.Item1 == FacebookEvent.LOGIN_FAILED || e.Item1 == FacebookEvent.LOGIN_CANCELLED).Take(1).Subscribe(delegate
             {
                 applicationState.LoadingOperations.Remove(item);
             }).AddTo(this);

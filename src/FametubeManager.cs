@@ -482,7 +482,7 @@ public class FametubeManager : MonoBehaviour
 
     LeaderboardAvatarController CreateProfileAvatar()
     {
-        GameObject genderPrefab = player.Avatar.gender == AvatarGender.Female
+        GameObject genderPrefab = player.Avatar.gender == Avatar.Gender.FEMALE
             ? FemaleItemAvatarPrefab
             : MaleItemAvatarPrefab;
         LeaderboardAvatarController generatedAvatar = leaderboardService.CreateAvatar(genderPrefab, player.Avatar, -1, null);

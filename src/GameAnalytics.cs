@@ -282,7 +282,7 @@ public class GameAnalytics: IInitializable
 		}).AddTo(root);
 	}
 
-	void subscribeToUserProperty<A>(string key, UniRx.IObservable<A> dimension)
+	void subscribeToUserProperty<A>(string key, IObservable<A> dimension)
 	{
 		// The current value is sent at once, then only when it differs from the previous one.
 		dimension.DistinctUntilChanged().Subscribe(d =>

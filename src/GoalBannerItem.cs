@@ -65,7 +65,7 @@ public class GoalBannerItem : MonoBehaviour
 
     // Each new avatar gets a higher sorting order than the one it replaces.
     int localSorting = ++sortingOrder;
-    var localAvatarController = avatar.gender == Gender.Female ? FemaleItemAvatarPrefab : MaleItemAvatarPrefab;
+    var localAvatarController = avatar.gender == Avatar.Gender.FEMALE ? FemaleItemAvatarPrefab : MaleItemAvatarPrefab;
 
     var av = leaderboardService.CreateAvatar(localAvatarController, avatar, localSorting);
     m_avatarObject = av.gameObject;

@@ -57,7 +57,7 @@ public class LeaderboardContainer : MonoBehaviour {
         avatar = player.avatar;
         playerNameText.text = avatar.DisplayName.Value;
         
-        GameObject prefab = (avatar.gender == Gender.Female ? femaleNpcPrefab : maleNpcPrefab);
+        GameObject prefab = (avatar.gender == Avatar.Gender.FEMALE ? femaleNpcPrefab : maleNpcPrefab);
         GameObject go = instantiator.Instantiate(prefab);
         go.transform.SetParent(transform, false);
         go.layer = LayerMask.NameToLayer("UI");

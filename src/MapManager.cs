@@ -1,4 +1,5 @@
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;

@@ -55,7 +55,7 @@ public class NotEnoughGemsManager : MonoBehaviour
         QuickBuyItem = null;
         foreach (var item in IAPService.Items)
         {
-            if (item.Value.IAPType != GemIAPType.gems)
+            if (item.Value.IAPType != IAPType.gems)
             {
                 continue;
             }

@@ -179,7 +179,7 @@ public class StoryManager : MonoBehaviour
 	{
 		stopCurrentCommentAudio();
 
-		var gender = (avatar.gender == Gender.Male) ? "Male" : "Female";
+		var gender = (avatar.gender == Avatar.Gender.MALE) ? "Male" : "Female";
 		m_currentAudioClip = string.Concat(gender, commentSound);
 		AudioController.Instance.QueueEvent (new AudioEvent (m_currentAudioClip, AUDIOEVENTACTION.Play));
 	}

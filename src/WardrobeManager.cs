@@ -535,11 +535,11 @@ public class WardrobeManager : MonoBehaviour
   }
   GameObject GetEquippableItemIconPrefab()
   {
-    return player.Avatar.gender == Gender.Male ? maleEquippableItemIconPrefab : femaleEquippableItemIconPrefab;
+    return player.Avatar.gender == Avatar.Gender.MALE ? maleEquippableItemIconPrefab : femaleEquippableItemIconPrefab;
   }
   GameObject GetEquippableOutfitItemIconPrefab()
   {
-    return player.Avatar.gender == Gender.Male ? maleEquippableOutfitIconPrefab : femaleEquippableOutfitIconPrefab;
+    return player.Avatar.gender == Avatar.Gender.MALE ? maleEquippableOutfitIconPrefab : femaleEquippableOutfitIconPrefab;
   }
 
   void SetupItemButtons(EquippableItemType type, Transform buttonParent, GameObject iconPrefab)
@@ -569,7 +569,7 @@ public class WardrobeManager : MonoBehaviour
 
     Spine.Unity.SkeletonRenderer skeletonRenderer = icon.GetComponentInChildren<Spine.Unity.SkeletonRenderer>();
     avatarAssetManager.SetupStencilMaterialOverrides(skeletonRenderer);
-    avatarAssetManager.Equip(skeletonRenderer, itemCopy.id, player.Avatar);
+    avatarAssetManager.Equip(skeletonRenderer, itemCopy.id, player.Avatar, false, Color.clear);
 
     var skeletonAnimation = icon.GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
     // Track 0 with no loop makes the icon hold one fixed pose.
@@ -645,7 +645,7 @@ public class WardrobeManager : MonoBehaviour
     AudioController.Instance.QueueEvent(new AudioEvent("PurchaseWearable", AUDIOEVENTACTION.Play));
     // The cheer sound is chosen by gender, giving "MaleWohoo" or "FemaleWohoo". Any non-male
     // gender uses the female one.
-    string gender = player.Avatar.gender == Gender.Male ? "Male" : "Female";
+    string gender = player.Avatar.gender == Avatar.Gender.MALE ? "Male" : "Female";
     AudioController.Instance.QueueEvent(new AudioEvent(gender + "Wohoo", AUDIOEVENTACTION.Play));
   }
 

@@ -1,0 +1,9 @@
+/// <summary>
+/// The platform achievements.
+/// </summary>
+public class AchievementService
+{
+    public void ResetAchievements()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Ad provider over the AdColony network; bound by MainDependencyInstaller.
+/// </summary>
+public class AdColonyProvider
+{
+}

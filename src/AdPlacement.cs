@@ -1,0 +1,9 @@
+/// <summary>
+/// Where an ad is shown from.
+/// </summary>
+public enum AdPlacement
+{
+    cat,
+    dailydouble,
+    map
+}

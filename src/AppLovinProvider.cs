@@ -1,0 +1,6 @@
+/// <summary>
+/// Ad provider over the AppLovin network; bound by MainDependencyInstaller.
+/// </summary>
+public class AppLovinProvider
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Install attribution through AppsFlyer; bound by MainDependencyInstaller.
+/// </summary>
+public class AppsFlyerRunner
+{
+}

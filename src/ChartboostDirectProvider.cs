@@ -1,0 +1,6 @@
+/// <summary>
+/// Ad provider over Chartboost's direct deals; bound by MainDependencyInstaller.
+/// </summary>
+public class ChartboostDirectProvider
+{
+}

@@ -1,0 +1,7 @@
+public enum CurrencyType
+{
+    Coin,
+    Like,
+    Follower,
+    Gem
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The audio loader held by AbstractDependencyInstaller.Loader.
+/// </summary>
+public class DefaultAudioLoader : AudioLoader
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Encrypts saved data; bound by AbstractDependencyInstaller.bindEncryptor.
+/// </summary>
+public class EncryptorImpl
+{
+}

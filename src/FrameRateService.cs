@@ -1,0 +1,6 @@
+/// <summary>
+/// Watches the frame rate.
+/// </summary>
+public class FrameRateService
+{
+}

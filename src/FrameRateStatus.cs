@@ -1,0 +1,8 @@
+namespace Syroren.MMMUtils
+{
+    public enum FrameRateStatus
+    {
+        NORMAL = 0,
+        LOW
+    }
+}

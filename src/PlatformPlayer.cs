@@ -1,0 +1,6 @@
+/// <summary>
+/// A player the leaderboard shows.
+/// </summary>
+public class PlatformPlayer {
+    public Avatar avatar;
+}

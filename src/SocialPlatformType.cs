@@ -1,0 +1,10 @@
+namespace DorroRia.Common.Authentication
+{
+    public enum SocialPlatformType
+    {
+        none = 0,
+        facebook,
+        googleplay,
+        gamecenter
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Detects the player's touches on the screen.
+/// </summary>
+public class TouchDetector
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Ad provider over the Vungle network; bound by MainDependencyInstaller.
+/// </summary>
+public class VungleAdProvider
+{
+}
