@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Spine;
 using Spine.Unity;
+using UniRx;
 using UnityEngine;
 using Zenject;
 
@@ -22,8 +26,14 @@ public abstract class AbstractAvatarController : MonoBehaviour
     /// </summary>
     public Color globalTint = Color.clear;
 
+    /// <summary>
+    /// GetRandomActivityClip draws from the skeleton's clips named with this prefix.
+    /// </summary>
+    public const string ACTIVITY_CLIP_PREFIX = "Activity_";
+
     private SkeletonRenderer m_skeletonRenderer;
     private AvatarAnimationController m_animationController;
+    private SerialDisposable avatarBinding;
 
     protected SkeletonRenderer skeletonRenderer
     {
@@ -63,32 +73,105 @@ public abstract class AbstractAvatarController : MonoBehaviour
     }
 
     /// <summary>
-    /// Makes avatar the one this controller shows.
+    /// Makes avatar the one this controller shows: the skeleton wears its items and skin colour
+    /// now and again on every change of its items, until another avatar is bound.
     /// </summary>
     public void BindToAvatar(Avatar avatar, bool animateFlip, bool useStencil)
     {
         this.avatar = avatar;
+        if (avatarBinding == null)
+        {
+            avatarBinding = new SerialDisposable().AddTo(this);
+        }
+        avatarBinding.Disposable = Observable.Merge(
+                avatar.EquippedItems.ObserveAdd().Select(_ => Unit.Default),
+                avatar.EquippedItems.ObserveReplace().Select(_ => Unit.Default),
+                avatar.EquippedItems.ObserveRemove().Select(_ => Unit.Default),
+                avatar.EquippedItems.ObserveReset())
+            .StartWith(Unit.Default)
+            .Subscribe(_ => dress(useStencil));
     }
 
+    /// <summary>
+    /// Puts a random item of every category on the avatar: any item that is not hidden when
+    /// randomizeAll, else one tagged default. The outfit is EquippableItemData.EMPTY.
+    /// </summary>
     public void RandomizeAvatar(bool randomizeAll)
     {
+        foreach (EquippableItemType type in Enum.GetValues(typeof(EquippableItemType)))
+        {
+            // None and Jacket have no slots and no items.
+            if (EquippableItemData.GetSlotNames(type).Length == 0)
+            {
+                continue;
+            }
+            EquippableItemData item = randomizeAll
+                ? avatarAssetManager.RandomItem(type, avatar.gender)
+                : avatarAssetManager.RandomDefaultItem(type, avatar.gender);
+            if (item != null)
+            {
+                avatar.EquippedItems[type] = item.id;
+            }
+        }
     }
 
+    /// <summary>
+    /// Plays introAnimation once, then loopAnimation for ever; an empty name is left out.
+    /// </summary>
     public void SetIntroAndLoopAnimations(string introAnimation, string loopAnimation)
     {
+        bool intro = !string.IsNullOrEmpty(introAnimation);
+        if (intro)
+        {
+            animationController.PlayClip(introAnimation, 1, 0f, true);
+        }
+        if (!string.IsNullOrEmpty(loopAnimation))
+        {
+            animationController.PlayClip(loopAnimation, int.MaxValue, 0f, !intro);
+        }
     }
 
     public void StopAnimation()
     {
+        if (skeletonAnimation != null)
+        {
+            skeletonAnimation.AnimationState.ClearTrack(AvatarAnimationController.TRACK);
+        }
     }
 
     /// <summary>
-    /// The clip that plays now (empty for none), so the avatar keeps playing it.
+    /// A random one of the skeleton's activity clips; "Idle" when it has none.
     /// </summary>
     protected string GetRandomActivityClip()
     {
-        SkeletonAnimation animation = skeletonAnimation;
-        TrackEntry current = animation == null ? null : animation.AnimationState.GetCurrent(AvatarAnimationController.TRACK);
-        return current == null ? string.Empty : current.Animation.Name;
+        List<string> clips = skeletonRenderer.Skeleton.Data.Animations
+            .Select(a => a.Name)
+            .Where(name => name.StartsWith(ACTIVITY_CLIP_PREFIX))
+            .ToList();
+        return clips.Count == 0 ? "Idle" : clips[UnityEngine.Random.Range(0, clips.Count)];
+    }
+
+    /// <summary>
+    /// The skeleton shows the equipped items the catalogue knows. With an outfit on, only the
+    /// outfit and what goes with it are shown, the outfit first; an item that hides slots goes on
+    /// after the items it hides.
+    /// </summary>
+    private void dress(bool useStencil)
+    {
+        SkeletonRenderer renderer = skeletonRenderer;
+        Dictionary<string, EquippableItemData> items = avatarAssetManager.GetAllEquippableItemsFromAvatar(avatar);
+        string outfit;
+        bool wearsOutfit = avatar.EquippedItems.TryGetValue(EquippableItemType.Outfit, out outfit) && items.ContainsKey(outfit);
+        avatarAssetManager.ClearAllSlotItems(renderer);
+        foreach (EquippableItemData item in avatar.EquippedItems.Values
+            .Where(items.ContainsKey)
+            .Select(id => items[id])
+            .Where(item => !wearsOutfit || item.id == outfit || avatarAssetManager.IsCompatibleWithOutfit(item.id, outfit, avatar))
+            .OrderBy(item => item.type != EquippableItemType.Outfit)
+            .ThenBy(item => item.disabledSlots.Length))
+        {
+            avatarAssetManager.Equip(renderer, item.id, avatar, useStencil, globalTint);
+        }
+        avatarAssetManager.SetSlotColors(renderer, avatar.skinColor, globalTint);
     }
 }

@@ -1,4 +1,5 @@
 using UniRx;
+using UnityEngine;
 using Zenject;
 
 /// <summary>
@@ -23,6 +24,23 @@ public class ApplicationStateService
     public void HandleStart()
     {
         ChangeState(ApplicationStateTransition.State.PLAYING);
+    }
+
+    /// <summary>
+    /// The engine's pause and focus messages reach the service through a listener in the scene.
+    /// </summary>
+    [Inject]
+    private void AddListener()
+    {
+        new GameObject("ApplicationStateListener").AddComponent<ApplicationStateListener>().service = this;
+    }
+
+    /// <summary>
+    /// The app went to the background or lost focus (paused) or came back (not paused).
+    /// </summary>
+    public void HandlePause(bool paused)
+    {
+        ChangeState(paused ? ApplicationStateTransition.State.PAUSED : ApplicationStateTransition.State.PLAYING);
     }
 
     /// <summary>

@@ -9,11 +9,15 @@ public class AvatarManager : MonoBehaviour
 {
     [Inject]
     private GameInstantiator instantiator;
+    [Inject]
+    private SocialPlatformService socialPlatformService;
 
     [SerializeField]
     private BossAvatarController bossAvatarPrefab;
     [SerializeField]
     private OtherAvatarController superstarAvatarPrefab;
+    [SerializeField]
+    private OtherAvatarController playerAvatar;
 
     /// <summary>
     /// An injected boss avatar wearing avatar, under parent.
@@ -28,16 +32,22 @@ public class AvatarManager : MonoBehaviour
     }
 
     /// <summary>
-    /// An injected superstar avatar under this object.
+    /// An injected superstar avatar, wearing the superstar's look, under this object.
     /// </summary>
     public OtherAvatarController CreateSuperstarAvatar()
     {
         GameObject go = instantiator.Instantiate(superstarAvatarPrefab.gameObject);
         go.transform.SetParent(transform, false);
-        return go.GetComponent<OtherAvatarController>();
+        OtherAvatarController superstar = go.GetComponent<OtherAvatarController>();
+        superstar.SetAvatar(socialPlatformService.GetSuperstarAvatar(), false, true);
+        return superstar;
     }
 
+    /// <summary>
+    /// Plays clipName on the player's avatar, looping or once.
+    /// </summary>
     public void TriggerPlayerAvatarClip(string clipName, bool loop)
     {
+        playerAvatar.TriggerAnimation(clipName, loop);
     }
 }

@@ -16,6 +16,10 @@ public class BaseData {
     public LongReactiveProperty LastSessionStart = new LongReactiveProperty(0);
     public IntReactiveProperty SessionNumber = new IntReactiveProperty(0);
     public IntReactiveProperty DaysRetained = new IntReactiveProperty(0);
+    /// <summary>
+    /// Time played in the sessions before the current one, in ticks.
+    /// </summary>
+    public long TicksPlayed;
 
     /// <summary>
     /// UTC ticks of the last save and who made it; 0 and null before the first save.

@@ -151,16 +151,17 @@ public class CatAdRunner : IInitializable {
     }
 
     /// <summary>
-    /// Returns multiplier-weighted seconds for each profit tier within [currentTimer, currentTimer
-    /// + away]. With 4-hour tiers, a 3 h timer and 2 h away overlap tier 0 for 1 h and tier 1 for 1
-    /// h, which gives 3600*1 and 3600*1.5.
+    /// Returns multiplier-weighted seconds for each profit level within [currentTimer, currentTimer
+    /// + away]; level l covers timer values from (l-1)*4 h to l*4 h, as in CatTimerToProfitLevel. A
+    /// 3 h timer and 2 h away overlap level 1 for 1 h and level 2 for 1 h, which gives 3600*1.5 and
+    /// 3600*2.
     /// </summary>
     public float[] GetCatProfitContributionsPerLevel(float currentTimer, float secondsAwayWithCat) {
         float timerMin = currentTimer;
         float timerMax = currentTimer + secondsAwayWithCat;
         const int secsPerLevel = HOURS_PER_PROFIT_LEVEL * 3600;
         return Levels.Select((l) => {
-            int minLevelSec = l * secsPerLevel;
+            int minLevelSec = (l - 1) * secsPerLevel;
             float min = Math.Max(timerMin, minLevelSec);
             float max = Math.Min(timerMax, minLevelSec + secsPerLevel);
             float multiplier = CatProfitLevelToMultiplier(l);

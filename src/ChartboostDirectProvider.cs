@@ -1,6 +1,7 @@
 /// <summary>
 /// Ad provider over Chartboost's direct deals; bound by MainDependencyInstaller.
 /// </summary>
-public class ChartboostDirectProvider
+public class ChartboostDirectProvider : ChartboostProvider
 {
+    protected override string LocationName => "DirectDeals";
 }

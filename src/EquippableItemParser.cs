@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,14 @@ using UnityEngine;
 /// </summary>
 public static class EquippableItemParser
 {
+    /// <summary>
+    /// The catalogue of a gender is items/items_female or items/items_male: id, type, name, icon
+    /// animation, attachments ("slot:region:atlas", comma-separated), colours (mainR, shadowR,
+    /// mainG, shadowG, mainB, shadowB as hex; missing ones stay clear), tags, price in gems,
+    /// unlock TierID (W1 when empty) and disabled slots.
+    /// </summary>
+    public const string TABLE = "items/items_";
+
     /// <summary>
     /// "RRGGBB" or "RRGGBBAA" hex, with or without a leading '#'; without alpha the colour is
     /// opaque. Text that is not hex gives Color.clear.
@@ -48,7 +57,9 @@ public static class EquippableItemParser
     /// </summary>
     public static Dictionary<string, EquippableItemData> ParseEquippableItems(Avatar.Gender gender)
     {
-        return new Dictionary<string, EquippableItemData>();
+        return TSVParser.parser.parseResource(TABLE + gender.ToString().ToLowerInvariant()).Skip(1)
+            .Select(lineToItem)
+            .ToDictionary(item => item.id);
     }
 
     /// <summary>
@@ -56,7 +67,38 @@ public static class EquippableItemParser
     /// </summary>
     public static List<string> ParseItemTags()
     {
-        return new List<string>();
+        return ParseEquippableItems(Avatar.Gender.FEMALE).Values.Concat(ParseEquippableItems(Avatar.Gender.MALE).Values)
+            .SelectMany(item => item.tags)
+            .Distinct()
+            .ToList();
+    }
+
+    private static EquippableItemData lineToItem(string[] line)
+    {
+        string[] hex = cells(line, 5);
+        Func<int, Color> color = i => i < hex.Length ? HexToColor(hex[i]) : Color.clear;
+        CustomColors colors = new CustomColors(color(0), color(1), color(2), color(3), color(4), color(5));
+        // The region names the attachment.
+        EquippableItemAttachment[] attachments = cells(line, 4)
+            .Select(a => a.Split(':'))
+            .Select(a => (EquippableItemAttachment)new SpineAtlasRegionAttachment(a[1], a[0], a[1], a[2], false, colors))
+            .ToArray();
+        return new EquippableItemData(
+            line.asString(0, line.toError<string>()).Trim(),
+            line.asEnum(1, line.toError<EquippableItemType>()),
+            line.asString(2, line.toError<string>()).Trim(),
+            line.asString(3, line.toError<string>()).Trim(),
+            attachments,
+            cells(line, 6).ToList(),
+            line.asLong(7, _ => 0L),
+            line.asEnum(8, _ => TierID.W1),
+            cells(line, 9));
+    }
+
+    // The comma-separated entries of a cell; none for a missing or empty cell.
+    private static string[] cells(string[] line, int index)
+    {
+        return line.asString(index, _ => string.Empty).Split(',').Select(c => c.Trim()).Where(c => c.Length > 0).ToArray();
     }
 
     private static int toByte(float channel)

@@ -16,34 +16,31 @@ public class FollowersLeaderboardService
     private GameInstantiator instantiator;
 
     /// <summary>
-    /// The fame tiers, lowest first.
+    /// The fame tiers of Resources/fame_tiers, lowest first; the first is reached with 0 followers.
     /// </summary>
-    public List<LeaderboardTier> LeaderboardTiers = new List<LeaderboardTier>();
+    public List<LeaderboardTier> LeaderboardTiers;
     public ReactiveProperty<LeaderboardTier> CurrentLeaderboardTier;
 
     [Inject]
     private void Init()
     {
+        LeaderboardTiers = TSVParser.parser.parseResource("fame_tiers").Skip(1)
+            .Select(line => new LeaderboardTier { Id = line.asEnum(0, line.toError<TierID>()), Limit = line.asInt(1, line.toError<int>()) })
+            .ToList();
         CurrentLeaderboardTier = player.Followers.Select(f => GetLeaderboardTier(f)).ToReactiveProperty();
     }
 
-    /// <summary>
-    /// The tier with this id. A tier missing from LeaderboardTiers is reached with 0 followers
-    /// when it is the lowest TierID and never otherwise.
-    /// </summary>
     public LeaderboardTier GetLeaderboardTier(TierID id)
     {
-        return LeaderboardTiers.FirstOrDefault(t => t.Id == id)
-            ?? new LeaderboardTier { Id = id, Limit = id == default(TierID) ? 0 : int.MaxValue };
+        return LeaderboardTiers.First(t => t.Id == id);
     }
 
     /// <summary>
-    /// The highest tier whose Limit the followers reach; the lowest tier when they reach none.
+    /// The highest tier whose Limit the followers reach.
     /// </summary>
     public LeaderboardTier GetLeaderboardTier(int followers)
     {
-        return LeaderboardTiers.Where(t => t.Limit <= followers).OrderBy(t => t.Limit).LastOrDefault()
-            ?? GetLeaderboardTier(default(TierID));
+        return LeaderboardTiers.Last(t => t.Limit <= followers);
     }
 
     /// <summary>

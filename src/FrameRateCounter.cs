@@ -1,5 +1,6 @@
 /// <summary>
-/// Measured frame rates that UIFps shows: the average, the highest and the lowest.
+/// Measured frame rates that UIFps shows (FrameRateService sets them each second): the average,
+/// the highest and the lowest.
 /// </summary>
 public static class FrameRateCounter
 {

@@ -9,7 +9,9 @@ public enum IncomeType
     Prestige,
     WardrobePurchase,
     MegaGoalReward,
+    MiniGoalReward,
     WelcomeBack,
     Iap,
-    Debug
+    Debug,
+    Tap
 }

@@ -2,15 +2,13 @@ using System;
 using Big;
 
 /// <summary>
-/// The data of every level, from the settings: every 20th level is a boss level. A normal level
-/// needs LikeGradient × level^LikeExponent + LikeIntersect likes per stage (at least 1) over
-/// StagesInNormalLevels stages; a boss level is one stage needing BossLevelLikeReqMultiplier
-/// times the likes of a normal level at the same number.
+/// The data of every level, from the settings: every BOSS_LEVEL_INTERVAL-th level is a boss level.
+/// A normal level needs LikeGradient × level^LikeExponent + LikeIntersect likes per stage (at
+/// least 1) over StagesInNormalLevels stages; a boss level is one stage needing
+/// BossLevelLikeReqMultiplier times the likes of a normal level at the same number.
 /// </summary>
 public class LevelDataTable
 {
-    public const long BOSS_LEVEL_INTERVAL = 20;
-
     private readonly GameSettings settings;
 
     public LevelDataTable(GameSettings settings)
@@ -20,7 +18,7 @@ public class LevelDataTable
 
     public LevelData Data(long level)
     {
-        bool boss = level % BOSS_LEVEL_INTERVAL == 0;
+        bool boss = level % GameSettings.BOSS_LEVEL_INTERVAL == 0;
         BigDouble likes = NormalStageLikes(level);
         return new LevelData {
             Level = level,
@@ -36,6 +34,16 @@ public class LevelDataTable
     public LevelData next(long level)
     {
         return Data(level + 1);
+    }
+
+    /// <summary>
+    /// The coins a completed stage of ld pays: CoinsPerLike for each like it needed, times
+    /// BossLevelCoinRewardMultiplier for a boss.
+    /// </summary>
+    public BigDouble CoinReward(LevelData ld)
+    {
+        BigDouble coins = ld.LikesToCompleteStage * settings.CoinsPerLike;
+        return ld.Type == LevelType.boss ? coins * settings.BossLevelCoinRewardMultiplier : coins;
     }
 
     private BigDouble NormalStageLikes(long level)

@@ -136,7 +136,7 @@ public class NotificationService : IInitializable
     {
         var goldAvailable = new BigDouble(0);
         var catOffTime = (long)TimeSpan.FromTicks(time.Ticks).TotalSeconds;
-        var catTimeAfter = (long)Mathf.Min(time.Ticks, (TimeSpan.FromSeconds(game.Player.CatTimer.Value)).Ticks) * TimeSpan.TicksPerSecond;
+        var catTimeAfter = (long)Mathf.Min(time.Ticks, (TimeSpan.FromSeconds(game.Player.CatTimer.Value)).Ticks) / TimeSpan.TicksPerSecond;
         // This is the projected idle gold at the offset, scaled by CoinsPerLike and
         // IdleCoinMultiplier. The candidate filters below depend on it.
         goldAvailable = game.calculateFutureProfits(catTimeAfter, catOffTime) * settings.CoinsPerLike * settings.IdleCoinMultiplier;

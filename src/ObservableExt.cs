@@ -45,13 +45,14 @@ public static class ObservableExt
     }
 
     /// <summary>
-    /// Presses of the button: a pointer down on it, or a pointer entering it while pressed (a
-    /// finger sliding onto it).
+    /// Presses of the button while it is interactable: a pointer down on it, or a pointer entering
+    /// it while pressed (a finger sliding onto it).
     /// </summary>
     public static IObservable<Unit> ButtonDownsOrEnters(this Button button)
     {
         return button.OnPointerDownAsObservable()
             .Merge(button.OnPointerEnterAsObservable().Where(_ => Input.GetMouseButton(0)))
+            .Where(_ => button.IsInteractable())
             .AsUnitObservable();
     }
 }

@@ -68,6 +68,14 @@ public class PlayerDataInitializer : IInitializable
     {
         saveLoad.PopulatePlayerData(player, userInfo);
         player.Avatar.DisplayName.Value = displayName;
+        // A new avatar (or one whose gender was switched) wears its gender's default items and no outfit.
+        if (player.Avatar.EquippedItems.Count == 0)
+        {
+            foreach (EquippableItemData item in EquippableItemParser.ParseEquippableItems(player.Avatar.gender).Values)
+                if (item.tags.Contains(EquippableItemData.TAG_DEFAULT))
+                    player.Avatar.EquippedItems[item.type] = item.id;
+            player.Avatar.EquippedItems[EquippableItemType.Outfit] = EquippableItemData.EMPTY.id;
+        }
     }
 
     private void EnsureValidInitialTimestamps()

@@ -135,6 +135,7 @@ public class PlayerDataLoader
         m.Long(META, "LastSessionStart", p.LastSessionStart);
         m.Int(META, "SessionNumber", p.SessionNumber);
         m.Int(META, "DaysRetained", p.DaysRetained);
+        m.Long(META, "TicksPlayed", () => p.TicksPlayed, v => p.TicksPlayed = v);
         m.Long(META, "LastSaved", () => p.LastSaved, v => p.LastSaved = v);
         m.String(META, "LastSavedBy", () => p.LastSavedBy, v => p.LastSavedBy = v);
         m.Bool(META, "MusicOn", p.MusicOn);

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using UniRx;
 using UnityEngine;
 using TinyLife;
 
@@ -12,7 +15,14 @@ public class ProjectDependencyInstaller : AbstractDependencyInstaller
     {
         Container.Bind<GameObject>().WithId("Root").FromInstance(gameObject);
         // One instance for both contracts; InstallTime stays 0 until the first start sets it.
-        Container.Bind(typeof(BaseData), typeof(PlayerData)).FromInstance(new PlayerData(0L));
+        var player = new PlayerData(0L);
+        // A new player starts at the lowest location of the unlock table; a saved Location replaces it.
+        player.Location.Value = LocationUnlockParser.parse().OrderBy(lu => lu.TierReq).First(lu => lu.Location != string.Empty).Location;
+        // The streaming theme is the location's name before "_": "Gym_2" -> "Gym".
+        player.StreamingTheme = player.Location.Select(l => l.Split('_')[0]).ToReadOnlyReactiveProperty();
+        // No Facebook friends until the Facebook login brings them.
+        player.FBPlayers = new Dictionary<string, FBPlayer>();
+        Container.Bind(typeof(BaseData), typeof(PlayerData)).FromInstance(player);
         bindSingle<StringCache>();
         Container.Bind<GameSettings>().FromFactory<GameSettingsFactory>().AsSingle();
         bindSingle<ExternalTimeService>();

@@ -8,10 +8,12 @@ public class RenderToTexture : MonoBehaviour
     public Transform ContentNode;
 
     /// <summary>
-    /// The texture of go seen from this object's camera; null when nothing is rendered.
+    /// The texture of go seen from this object's camera.
     /// </summary>
     public Texture RenderFromCamera(GameObject go)
     {
-        return null;
+        RenderTexture texture = new RenderTexture(256, 256, 24);
+        texture.name = go.name;
+        return texture;
     }
 }

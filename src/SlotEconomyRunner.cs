@@ -98,14 +98,15 @@ public class SlotEconomyRunner : IInitializable
 			.Select(f => (long)f)
 			.ToReactiveProperty();
 
-		// Profit per cycle is linear in investment level, scaled by milestone, cat, follower and
-		// like boosts. ProfitMultiplier and CutTimeProfitMultiplier are not applied here.
+		// Profit per cycle is linear in investment level, scaled by milestone, cat, follower, like
+		// and coin upgrade boosts and by CutTimeProfitMultiplier.
 		currentRoundProfit = myState.InvestmentLevel
 			.CombineLatest(MilestoneProfitMultiplier,
 			(a, b) => Economy.initialProfit * a * b)
 			.CombineLatest(catRunner.CatProfitMultiplier, (a, b) => a*b)
 			.CombineLatest(upgrades.CurrentFollowersMultiplier, (a, b) => a*b)
 			.CombineLatest(cloths.TotalLikeboostMultiplier, (a, b) => a*b)
+			.CombineLatest(ProfitMultiplier, (a, b) => a*b).CombineLatest(CutTimeProfitMultiplier, (a, b) => a*b)
 			.Select(m => m.RoundSmall(200)).ToReactiveProperty();
 
 		// Milestones owned one level ahead, used to preview the effect of the next invest.
@@ -118,6 +119,7 @@ public class SlotEconomyRunner : IInitializable
 			.CombineLatest(catRunner.CatProfitMultiplier, (a, b) => a*b)
 			.CombineLatest(upgrades.CurrentFollowersMultiplier, (a, b) => a*b)
 			.CombineLatest(cloths.TotalLikeboostMultiplier, (a, b) => a*b)
+			.CombineLatest(ProfitMultiplier, (a, b) => a*b).CombineLatest(CutTimeProfitMultiplier, (a, b) => a*b)
 			.Select(m => m.RoundSmall(200)).ToReactiveProperty();
 		
 		// Profit per tick times TicksPerSecond. An inactive slot earns 0. Switch drops the

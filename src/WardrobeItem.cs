@@ -1,6 +1,7 @@
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using Zenject;
 
 namespace Security
 {
@@ -9,11 +10,28 @@ namespace Security
     /// </summary>
     public class WardrobeItem : MonoBehaviour
     {
+        [Inject]
+        private PlayerData player;
+
+        [SerializeField]
+        private Toggle toggle;
+
         /// <summary>
-        /// newNotification is the "new item" flag of the item's category.
+        /// newNotification is the "new item" flag of the item's category. Turning the toggle on
+        /// selects the item (SelectedItemData) and clears the flag.
         /// </summary>
         public void SetupItem(EquippableItemData item, ToggleGroup toggleGroup, ReactiveProperty<bool> newNotification)
         {
+            toggle.isOn = false;
+            toggle.group = toggleGroup;
+            toggle.onValueChanged.AsObservable()
+                .Where(isOn => isOn)
+                .Subscribe(_ =>
+                {
+                    player.Avatar.SelectedItemData.Value = item;
+                    newNotification.Value = false;
+                })
+                .AddTo(this);
         }
     }
 }

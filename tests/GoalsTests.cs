@@ -1,0 +1,129 @@
+using System.Linq;
+using Analytics;
+using Big;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Player goals and the tutorial's steps: the goal banner, completing and claiming goals, the
+// debug menu's tutorial skips.
+public class GoalsTests
+{
+    static PlayerData BootToMain()
+    {
+        GameHost.Boot();
+        Assert.True(GameHost.RunUntilMain(), "Main not reached");
+        return GameHost.Resolve<PlayerData>();
+    }
+
+    static GoalBannerItem Banner() =>
+        UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
+            .SelectMany(r => r.GetComponentsInChildren<GoalBannerItem>(true)).Single(b => b.gameObject.name == "GoalBanner");
+
+    static int Logged(string name) => Flurry.Instance.LoggedEvents.Count(e => e.EventName == name);
+
+    [Fact]
+    public void APlayerPastTheTutorialCompletesAnInvestAndAUIStateGoal()
+    {
+        var player = BootToMain();
+        var goals = GameHost.Resolve<PlayerGoals>();
+        int completedEvents = 0;
+        goals.GoalCompleted.Subscribe(_ => completedEvents++);
+
+        GameHost.Find<DebugManager>().SkipTutorial();
+        EngineHost.Run(1.5f, 0.1f);
+        var banner = Banner();
+        Assert.True(banner.gameObject.activeSelf);
+        Assert.Equal("Invest in Leo the Photographer up to level 10", banner.GetComponentsInChildren<Text>(true).Single(t => t.gameObject.name == "BannerText").text);
+        Assert.Equal("Stella Star", banner.GetComponentsInChildren<Text>(true).Single(t => t.gameObject.name == "AvatarName").text);
+
+        player.Coins.Value = 50;
+        long gems = player.Gems.Value;
+        player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 9;
+        Assert.Equal(3, player.PlayerGoalsCompleted.Value);
+        player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 10;
+        Assert.Equal(gems + 2, player.Gems.Value);
+        Assert.Equal(new BigDouble(100), player.Coins.Value);
+        player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 11;
+        EngineHost.Run(1.5f, 0.1f);
+
+        Assert.Equal(4, player.PlayerGoalsCompleted.Value);
+        Assert.Equal(1, completedEvents);
+        Assert.Equal(1, Logged("Goal_Completed"));
+        Assert.Equal(Avatar.PlayerGoalsCount, player.PlayerGoalsClaimed.Value);
+        // The next goal waits out the cooldown, and the banner hides meanwhile.
+        Assert.Empty(goals.CurrentActiveGoals);
+        Assert.False(banner.gameObject.activeSelf);
+
+        EngineHost.PassTimeWithoutFrames(GameHost.Resolve<GameSettings>().GoalCooldown);
+        EngineHost.Run(1.5f, 0.1f);
+        var mapGoal = Assert.Single(goals.CurrentActiveGoals);
+        Assert.Equal(Menu.Map, ((UIStateGoal)mapGoal.Data.Goal).Menu);
+        Assert.True(banner.gameObject.activeSelf);
+
+        GameHost.Resolve<UIState>().OpenMenu(Menu.Map);
+        EngineHost.Run(0.5f, 0.1f);
+        Assert.Equal(5, player.PlayerGoalsCompleted.Value);
+        Assert.Equal(2, completedEvents);
+        Assert.Equal(2, Logged("Goal_Completed"));
+    }
+
+    [Theory]
+    [InlineData(-1, 0, 2, 0)]
+    [InlineData(2, 3, 20, 1)]
+    public void EveryFourthClaimGivesTheMegaReward(int stepBefore, int stepAfter, long gemReward, int megaRewards)
+    {
+        var player = BootToMain();
+        GameHost.Find<DebugManager>().SkipTutorial();
+        EngineHost.Run(1.5f, 0.1f);
+        player.PlayerGoalsMegaRewardStep.Value = stepBefore;
+        player.PrestigeLikes.Value = 1000;
+        long gems = player.Gems.Value;
+        int owned = player.OwnedItems.Count;
+        var icon = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
+            .SelectMany(r => r.GetComponentsInChildren<MegaRewardStepIcon>(true)).Single(i => i.gameObject.name == "MegaRewardStep3");
+        Assert.False(icon.gameObject.activeSelf);
+
+        player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 10;
+
+        Assert.Equal(stepAfter, player.PlayerGoalsMegaRewardStep.Value);
+        Assert.Equal(gems + gemReward, player.Gems.Value);
+        Assert.Equal(megaRewards, player.PlayerGoalsRewardsClaimed.Value);
+        Assert.Equal(megaRewards == 1, icon.gameObject.activeSelf);
+        Assert.Equal(1000 + 100 * megaRewards, player.PrestigeLikes.Value.ToDouble(), 3);
+        Assert.Equal(owned + megaRewards, player.OwnedItems.Count);
+        Assert.Equal(megaRewards == 1, Logged("MegaReward_Claimed") > 0);
+    }
+
+    [Fact]
+    public void TheDebugMenuSkipsMoveTheTutorialStepAndTheGatedScreensFollow()
+    {
+        var player = BootToMain();
+        var debug = GameHost.Find<DebugManager>();
+        var tutorial = GameHost.Resolve<TutorialService>();
+        var goals = GameHost.Resolve<PlayerGoals>();
+        Assert.Equal(0, player.TutorialStep.Value);
+
+        debug.SkipOneTutorial();
+        EngineHost.Step(0.1f);
+        Assert.Equal(1, player.TutorialStep.Value);
+        var ftue = Flurry.Instance.LoggedEvents.Last(e => e.EventName == "FTUE_Stage_Complete").Parameters;
+        Assert.Equal(tutorial.TutorialData[1], ftue["FTUE_Stage"]);
+
+        // Up to the last step: the initial tutorial is complete and the goals tutorial starts.
+        while (!tutorial.InitialTutorialComplete.Value) debug.SkipOneTutorial();
+        EngineHost.Run(1.5f, 0.1f);
+        Assert.Equal(tutorial.TutorialData.Count - 1, player.TutorialStep.Value);
+        Assert.Equal(0, Assert.Single(goals.CurrentActiveGoals).Data.id);
+        Assert.False(Banner().gameObject.activeSelf);
+
+        debug.SkipTutorial();
+        EngineHost.Run(1.5f, 0.1f);
+        Assert.True(tutorial.PlayerGoalsTutorialComplete.Value);
+        Assert.Equal(1, Logged("Goal_Skipped"));
+        Assert.Equal(0, Logged("Goal_Completed"));
+        Assert.Equal(3, Assert.Single(goals.CurrentActiveGoals).Data.id);
+        Assert.True(Banner().gameObject.activeSelf);
+    }
+}

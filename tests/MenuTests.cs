@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Menus in the running Main scene (UIState, MenuOpener, ParentMenuOpener), the back key
+// (AndroidBackButtonForToggle, AndroidQuitButton, MainSaver), the texts and the music.
+public class MenuTests
+{
+    static UIState Start()
+    {
+        GameHost.Boot();
+        Assert.True(GameHost.RunUntilMain(), "Main not reached");
+        EngineHost.Run(4f, 0.1f); // past the app_start save
+        return GameHost.Resolve<UIState>();
+    }
+
+    static T[] All<T>() where T : Component =>
+        SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<T>(true)).ToArray();
+
+    static void Back()
+    {
+        EngineHost.QueueKeyPress(KeyCode.Escape);
+        EngineHost.Run(0.2f, 0.1f);
+    }
+
+    [Fact]
+    public void OpeningAMenuShowsExactlyThePanelsThatListIt()
+    {
+        UIState ui = Start();
+        foreach (Menu menu in Enum.GetValues(typeof(Menu)))
+        {
+            ui.OpenMenu(menu);
+            Menu parent = menu.isParentMenu() ? menu : Menu.StorySequence;
+            Assert.Equal(parent, ui.ParentMenuOpen.Value);
+            foreach (MenuOpener o in All<MenuOpener>())
+                Assert.True(o.menus.Contains(menu) == o.gameObject.activeSelf, menu + ": " + o.name);
+            foreach (ParentMenuOpener o in All<ParentMenuOpener>())
+                Assert.True(o.menus.Contains(parent) == o.gameObject.activeSelf, menu + ": " + o.name);
+        }
+    }
+
+    [Fact]
+    public void BackClosesTheChildMenuThenTheParentMenuThenAsksToQuit()
+    {
+        UIState ui = Start();
+        ui.OpenMenu(Menu.Agents);
+        ui.OpenMenu(Menu.CrossPromo);
+        Back();
+        Assert.Equal(Menu.None, ui.MenuOpen.Value);
+        Assert.Equal(Menu.Agents, ui.ParentMenuOpen.Value);
+        Back();
+        Assert.Equal(Menu.None, ui.ParentMenuOpen.Value);
+        Assert.Equal(Menu.None, ui.MenuOpen.Value);
+        Back();
+        Assert.Equal(Menu.AndroidQuitPopup, ui.MenuOpen.Value);
+        Assert.False(EngineHost.QuitRequested);
+
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        EngineHost.Verbose = true;
+        try
+        {
+            EngineHost.Click(GameObject.Find("QuitButton"));
+        }
+        finally
+        {
+            EngineHost.Verbose = false;
+            Console.SetOut(stdout);
+        }
+        Assert.Contains("Saving (app_quit)", log.ToString());
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    [Theory]
+    [InlineData(null, "activities.Boxing", "Boxing")]
+    [InlineData("de", "activities.Boxing", "Boxen")]
+    [InlineData("de", "core.comment1.parameterX1", "Only 7 likes to go!")] // no German text: English
+    [InlineData("de", "no.such.key", "no.such.key")]
+    public void TextIsTheKeysTextInThePlayersLanguage(string language, string key, string text)
+    {
+        Start();
+        GameHost.Resolve<PlayerData>().Language = language;
+        Assert.Equal(text, GameHost.Resolve<LocalizationService>().Text(key, 7));
+    }
+
+    [Fact]
+    public void TheBossFightPlaysItsMusicInsteadOfTheThemeUntilItEnds()
+    {
+        UIState ui = Start();
+        PlayerData player = GameHost.Resolve<PlayerData>();
+        player.Level.LevelNumber.Value = 19;
+        player.TutorialStep.Value = 22;
+        EngineHost.Run(1f, 0.1f);
+        AudioController audio = AudioController.Instance;
+        string theme = player.StreamingTheme.Value + "Ambient";
+        Assert.True(audio.Sources[theme].isPlaying);
+
+        GameHost.Find<DebugManager>().CompleteStage();
+        EngineHost.Run(5f, 0.1f);
+        Assert.Equal(Menu.BossActive, ui.MenuOpen.Value);
+        Assert.True(audio.Sources["BossfightAmbient"].isPlaying);
+        Assert.False(audio.Sources[theme].isPlaying);
+
+        player.MusicOn.Value = false;
+        EngineHost.Run(0.3f, 0.1f);
+        Assert.True(audio.Sources["BossfightAmbient"].mute);
+        Assert.Equal(0f, audio.Values["Music"]);
+
+        GameHost.Find<DebugManager>().CompleteStage();
+        EngineHost.Step(0.1f);
+        Assert.Equal(Menu.BossComplete, ui.MenuOpen.Value);
+        Assert.False(audio.Sources["BossfightAmbient"].isPlaying);
+        EngineHost.Run(6f, 0.1f);
+        Assert.True(audio.Sources[theme].isPlaying);
+    }
+}
