@@ -259,12 +259,12 @@ public class DebugManager : MonoBehaviour
     {
         PlayFabClient playFabClient = this.playFabClient;
         string newName = name;
-        playFabClient.UpdateUserDisplayName(newName).CatchIgnore((Exception e) =>
+        playFabClient.UpdateUserDisplayName(newName).CatchIgnore((WWWErrorException e) =>
         {
         }).Subscribe(delegate(JSONObject res)
         {
-            // The name comes from the server response; on a request error or a refusal nothing is
-            // emitted and the local name stays as it was.
+            // The name comes from the server response; on a request error nothing is emitted and
+            // the local name stays as it was.
             player.Avatar.DisplayName.Value = res.asString("DisplayName", () => string.Empty);
         }).AddTo(this);
     }

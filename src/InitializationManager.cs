@@ -6,7 +6,8 @@ using Zenject;
 
 /// <summary>
 /// The Initialize scene: logs in to PlayFab with the device's id (a new id makes a new player),
-/// takes the server's time, loads the player through PlayerDataInitializer, then loads "Main".
+/// takes the server's time, loads the player through PlayerDataInitializer, signs in to the social
+/// platform, then loads "Main".
 /// A network or server error is tried again after RETRY_SECONDS; an app version below the
 /// minimum (or any other failure) stops here.
 /// </summary>
@@ -29,6 +30,8 @@ public class InitializationManager : MonoBehaviour
     private StringCache cache;
     [Inject]
     private PlayerData player;
+    [Inject]
+    private AccountLinkService accountLinkService;
 
     private void Start()
     {
@@ -52,6 +55,7 @@ public class InitializationManager : MonoBehaviour
             .Subscribe(_ =>
             {
                 player.playerId = playFabId;
+                accountLinkService.AuthToSocialPlatform();
                 SceneManager.LoadScene("Main");
             }, OnStartFailed)
             .AddTo(this);

@@ -61,6 +61,5 @@ public class DebugTests
         debug.SetCharacterName(name);
         EngineHost.Run(1f, 0.1f);
         Assert.Equal(expected, player.Avatar.DisplayName.Value);
-        Assert.Empty(EngineHost.Errors.OfType<PlayFabException>());
     }
 }

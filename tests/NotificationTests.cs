@@ -118,11 +118,13 @@ public class NotificationTests
     [Theory]
     [InlineData("Location_Changed", "Location", "Gym_1")]
     [InlineData("Gem_Spend", "SpendType", "Test")]
+    [InlineData("Deeplink", "Url", "game://open")]
     public void GameEventsReachBothAnalytics(string eventName, string parameter, string value)
     {
         var player = Start();
         player.Gems.Value = 10;
         if (eventName == "Location_Changed") player.Location.Value = "Gym_1";
+        else if (eventName == "Deeplink") EngineHost.OpenDeepLink(value);
         else GameHost.Resolve<GameService>().BuyWithGems(5, "Test", () => { });
 
         Assert.Equal(value, Flurry.Instance.LoggedEvents.Single(e => e.EventName == eventName).Parameters[parameter]);

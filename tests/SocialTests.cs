@@ -112,15 +112,12 @@ public class SocialTests
     public void ARefusedPlatformSignInIsRecordedAndNotRetriedAtBoot()
     {
         var player = Start();
-        var links = GameHost.Resolve<AccountLinkService>();
-
-        links.AuthToSocialPlatform();
         Assert.Equal(Application.version, player.SocialPlatformPermissionAskedVersion);
         Assert.False(player.SocialPlatformPermissionState);
         Assert.IsType<GooglePlayGames.PlayGamesPlatform>(Social.Active);
 
         Social.Active = null;
-        links.AuthToSocialPlatform();
+        GameHost.Resolve<AccountLinkService>().AuthToSocialPlatform();
         Assert.IsNotType<GooglePlayGames.PlayGamesPlatform>(Social.Active);
     }
 

@@ -425,6 +425,8 @@ namespace UnityEngine
         // ---- input ----
         public static void QueueKeyPress(KeyCode key) => Input.queuedKeys.Add(key);
         public static void QueueTap(Vector2 screenPosition) => Input.queuedTaps.Add(screenPosition);
+        /// <summary>The app is opened through a deep link: Application.absoluteURL and deepLinkActivated.</summary>
+        public static void OpenDeepLink(string url) => Application.OpenDeepLink(url);
 
         public static void Click(GameObject go)
         {

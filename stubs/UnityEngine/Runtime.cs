@@ -78,7 +78,10 @@ namespace UnityEngine
         }
         public static void Quit() => EngineHost.QuitRequested = true;
         public static void OpenURL(string url) => EngineHost.OpenedUrls.Add(url);
-        internal static void Reset() { targetFrameRate = -1; dataPath = null; }
+        public static string absoluteURL { get; private set; } = "";
+        public static event Action<string> deepLinkActivated;
+        internal static void OpenDeepLink(string url) { absoluteURL = url; deepLinkActivated?.Invoke(url); }
+        internal static void Reset() { targetFrameRate = -1; dataPath = null; absoluteURL = ""; deepLinkActivated = null; }
     }
 
     public static class Screen
