@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Spine;
 using Spine.Unity;
 using UniRx;
 using UnityEngine;
@@ -25,11 +24,6 @@ public abstract class AbstractAvatarController : MonoBehaviour
     /// Tint over the avatar's colours; Color.clear for none.
     /// </summary>
     public Color globalTint = Color.clear;
-
-    /// <summary>
-    /// GetRandomActivityClip draws from the skeleton's clips named with this prefix.
-    /// </summary>
-    public const string ACTIVITY_CLIP_PREFIX = "Activity_";
 
     private SkeletonRenderer m_skeletonRenderer;
     private AvatarAnimationController m_animationController;
@@ -133,20 +127,17 @@ public abstract class AbstractAvatarController : MonoBehaviour
 
     public void StopAnimation()
     {
-        if (skeletonAnimation != null)
-        {
-            skeletonAnimation.AnimationState.ClearTrack(AvatarAnimationController.TRACK);
-        }
+        skeletonAnimation.AnimationState.ClearTrack(AvatarAnimationController.TRACK);
     }
 
     /// <summary>
-    /// A random one of the skeleton's activity clips; "Idle" when it has none.
+    /// A random one of the skeleton's activity clips ("Activity_..."); "Idle" when it has none.
     /// </summary>
     protected string GetRandomActivityClip()
     {
         List<string> clips = skeletonRenderer.Skeleton.Data.Animations
             .Select(a => a.Name)
-            .Where(name => name.StartsWith(ACTIVITY_CLIP_PREFIX))
+            .Where(name => name.StartsWith("Activity_"))
             .ToList();
         return clips.Count == 0 ? "Idle" : clips[UnityEngine.Random.Range(0, clips.Count)];
     }

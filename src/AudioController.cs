@@ -39,10 +39,7 @@ public class AudioController : MonoBehaviour
 
     public void QueueEvent(AudioEvent evt)
     {
-        if (evt != null)
-        {
-            Queue.Enqueue(evt);
-        }
+        Queue.Enqueue(evt);
     }
 
     void Update()

@@ -5,7 +5,6 @@ using UniRx;
 
 /// <summary>
 /// Plays an avatar's clips on track 0 of its SkeletonAnimation and reports each completed clip.
-/// Without a SkeletonAnimation it plays nothing (PlayClip returns null).
 /// </summary>
 public class AvatarAnimationController
 {
@@ -25,10 +24,7 @@ public class AvatarAnimationController
     public AvatarAnimationController(SkeletonAnimation skeletonAnimation)
     {
         this.skeletonAnimation = skeletonAnimation;
-        if (skeletonAnimation != null)
-        {
-            skeletonAnimation.AnimationState.Complete += entry => completedClips.OnNext(entry);
-        }
+        skeletonAnimation.AnimationState.Complete += entry => completedClips.OnNext(entry);
     }
 
     /// <summary>
@@ -38,10 +34,6 @@ public class AvatarAnimationController
     /// </summary>
     public TrackEntry PlayClip(string clipName, int loops, float trackTime, bool overrideCurrent)
     {
-        if (skeletonAnimation == null)
-        {
-            return null;
-        }
         AnimationState state = skeletonAnimation.AnimationState;
         bool loop = loops > 1;
         TrackEntry entry = overrideCurrent || state.GetCurrent(TRACK) == null

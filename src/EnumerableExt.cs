@@ -41,13 +41,7 @@ public static class EnumerableExt
     /// </summary>
     public static T LastOr<T>(this IEnumerable<T> source, Func<T> fallback)
     {
-        var any = false;
-        var last = default(T);
-        foreach (var item in source)
-        {
-            any = true;
-            last = item;
-        }
-        return any ? last : fallback();
+        var items = source.ToList();
+        return items.Count > 0 ? items[items.Count - 1] : fallback();
     }
 }

@@ -18,25 +18,14 @@ public static class EquippableItemParser
     public const string TABLE = "items/items_";
 
     /// <summary>
-    /// "RRGGBB" or "RRGGBBAA" hex, with or without a leading '#'; without alpha the colour is
-    /// opaque. Text that is not hex gives Color.clear.
+    /// "RRGGBB" or "RRGGBBAA" hex; without alpha the colour is opaque.
     /// </summary>
     public static Color HexToColor(string hex)
     {
-        string h = (hex ?? string.Empty).Trim().TrimStart('#');
-        if (h.Length != 6 && h.Length != 8)
-        {
-            return Color.clear;
-        }
         float[] channels = new float[] { 1f, 1f, 1f, 1f };
-        for (int i = 0; i < h.Length / 2; i++)
+        for (int i = 0; i < hex.Length / 2; i++)
         {
-            int value;
-            if (!int.TryParse(h.Substring(i * 2, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value))
-            {
-                return Color.clear;
-            }
-            channels[i] = value / 255f;
+            channels[i] = int.Parse(hex.Substring(i * 2, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture) / 255f;
         }
         return new Color(channels[0], channels[1], channels[2], channels[3]);
     }

@@ -54,11 +54,7 @@ public class FollowersLeaderboardService
         {
             go.transform.SetParent(parent, false);
         }
-        MeshRenderer meshRenderer = go.GetComponent<MeshRenderer>();
-        if (meshRenderer != null)
-        {
-            meshRenderer.sortingOrder = sortingOrder;
-        }
+        go.GetComponent<MeshRenderer>().sortingOrder = sortingOrder;
         LeaderboardAvatarController controller = go.GetComponent<LeaderboardAvatarController>();
         controller.SetAvatar(avatar);
         return controller;

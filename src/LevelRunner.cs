@@ -98,14 +98,10 @@ public class LevelRunner
     }
 
     /// <summary>
-    /// The activity streamed at level; empty for none.
+    /// The activity streamed at level.
     /// </summary>
     public string getActivity(long level)
     {
-        if (m_activityCycle.Count == 0)
-        {
-            return string.Empty;
-        }
         return m_activityCycle[(int)(((level - 1) / ACTIVITY_LEVELS + m_activityOffset) % m_activityCycle.Count)];
     }
 

@@ -8,12 +8,10 @@ public class LoadingOperation
         FACEBOOK
     }
 
-    public readonly Operation operation;
     public readonly string id;
 
     public LoadingOperation(Operation operation, string id)
     {
-        this.operation = operation;
         this.id = id;
     }
 }

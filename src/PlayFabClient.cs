@@ -42,7 +42,7 @@ public class PlayFabClient
     {
         var request = LoginRequest(false);
         request.AddField("AccessToken", account.id);
-        return PostSocial("LoginWithFacebook", account, request).Select(data => data.asJSONObject("InfoResultPayload", JSONObject.Type.OBJECT));
+        return Post("LoginWithFacebook", request).Select(data => data.asJSONObject("InfoResultPayload", JSONObject.Type.OBJECT));
     }
 
     public IObservable<JSONObject> LinkSocialAccount(SocialPlatformAccountId account, bool forceLink)
@@ -50,7 +50,7 @@ public class PlayFabClient
         var request = new JSONObject();
         request.AddField("AccessToken", account.id);
         request.AddField("ForceLink", forceLink);
-        return PostSocial("LinkFacebookAccount", account, request);
+        return Post("LinkFacebookAccount", request);
     }
 
     /// <summary>The server's time in UTC ticks.</summary>
@@ -141,13 +141,6 @@ public class PlayFabClient
         request.AddField("CreateAccount", createAccount);
         request.AddField("InfoRequestParameters", info);
         return request;
-    }
-
-    /// <summary>Only Facebook accounts are linked to PlayFab accounts here.</summary>
-    IObservable<JSONObject> PostSocial(string api, SocialPlatformAccountId account, JSONObject request)
-    {
-        return account.platform == SocialPlatformType.facebook ? Post(api, request)
-            : Observable.Throw<JSONObject>(new NotSupportedException("No PlayFab link for " + account.platform));
     }
 
     IObservable<JSONObject> Post(string api, JSONObject request)

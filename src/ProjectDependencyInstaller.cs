@@ -17,7 +17,7 @@ public class ProjectDependencyInstaller : AbstractDependencyInstaller
         // One instance for both contracts; InstallTime stays 0 until the first start sets it.
         var player = new PlayerData(0L);
         // A new player starts at the lowest location of the unlock table; a saved Location replaces it.
-        player.Location.Value = LocationUnlockParser.parse().OrderBy(lu => lu.TierReq).First(lu => lu.Location != string.Empty).Location;
+        player.Location.Value = LocationUnlockParser.parse().OrderBy(lu => lu.TierReq).First().Location;
         // The streaming theme is the location's name before "_": "Gym_2" -> "Gym".
         player.StreamingTheme = player.Location.Select(l => l.Split('_')[0]).ToReadOnlyReactiveProperty();
         // No Facebook friends until the Facebook login brings them.

@@ -1,25 +1,12 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
-/// One reward of a new fame tier: its icon (or none) and its text.
+/// One reward of a new fame tier: its icon (or none) and its text, shown as a notification item shows them.
 /// </summary>
-public class RewardIcon : MonoBehaviour
+public class RewardIcon : NotificationItem
 {
-    [SerializeField]
-    private Transform IconNode;
-    [SerializeField]
-    private Text RewardText;
-
-    /// <summary>
-    /// Puts icon (when one is given) under IconNode and shows text.
-    /// </summary>
     public void Setup(GameObject icon, string text)
     {
-        if (icon != null)
-        {
-            icon.transform.SetParent(IconNode, false);
-        }
-        RewardText.text = text;
+        SetupNotification(text, icon);
     }
 }

@@ -3,8 +3,6 @@ namespace DorroRia.Common.Authentication
     public enum SocialPlatformType
     {
         none = 0,
-        facebook,
-        googleplay,
-        gamecenter
+        facebook
     }
 }

@@ -18,12 +18,7 @@ public class TSVParser
     {
         var asset = Resources.Load<TextAsset>(name);
         if (asset == null) throw new FileNotFoundException("No table Resources/" + name + ".tsv", name);
-        return parse(asset.text);
-    }
-
-    private static List<string[]> parse(string text)
-    {
-        var lines = text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n').ToList();
+        var lines = asset.text.Replace("\r", "").Split('\n').ToList();
         while (lines.Count > 0 && lines[lines.Count - 1].Trim().Length == 0) lines.RemoveAt(lines.Count - 1);
         return lines.Select(line => line.Split('\t')).ToList();
     }

@@ -5,7 +5,6 @@ public enum UILevelState
 {
     NONE = 0,
     BOSS_LEVEL_INIT,
-    BOSS_LEVEL_LIVE,
     BOSS_LEVEL_COMPLETED,
     BOSS_LEVEL_FAILED
 }

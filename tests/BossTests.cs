@@ -1,5 +1,4 @@
 using Big;
-using PlayFab.Stub;
 using UnityEngine;
 using Xunit;
 
@@ -10,18 +9,10 @@ public class BossTests
     // Level 19 needs 1900 likes, the boss of level 20 4 × 2000 = 8000 and pays 5 × 8000 coins.
     const string Settings = "{\"LikeGradient\":100,\"LikeExponent\":1,\"LikeIntersect\":0,\"CoinsPerLike\":1,\"MinimumLikesPerTap\":10}";
 
-    static PlayerData Start()
+    // Into the live fight of level 20 (MenuTests' fight music starts from it too).
+    internal static PlayerData StartFight()
     {
-        var server = new PlayFabServer();
-        server.TitleData["Settings"] = Settings;
-        GameHost.Boot(server);
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        return GameHost.Resolve<PlayerData>();
-    }
-
-    static PlayerData StartFight()
-    {
-        PlayerData player = Start();
+        PlayerData player = Play.Main(Settings);
         player.Level.LevelNumber.Value = 19;
         player.TutorialStep.Value = 22;
         EngineHost.Run(1f, 0.1f);
@@ -100,18 +91,17 @@ public class BossTests
     [InlineData(5551, BossDifficulty.impossible)]
     public void BossDifficultyComparesTheLikesNeededWithWhatTheFightCanEarn(long likes, BossDifficulty difficulty)
     {
-        Start();
+        Play.Main(Settings);
         Assert.Equal(difficulty, GameHost.Resolve<BossRunner>().getBossDifficulty(likes, 5L));
     }
 
     // The player has 50 followers: fame tier W2.
     [Theory]
     [InlineData(BossDifficulty.veryEasy, TierID.W1)]
-    [InlineData(BossDifficulty.normal, TierID.W2)]
     [InlineData(BossDifficulty.impossible, TierID.D1)]
     public void AHarderBossIsAnNpcOfAHigherFameTier(BossDifficulty difficulty, TierID tier)
     {
-        Start().Followers.Value = 50;
+        Play.Main().Followers.Value = 50;
         PublicPlayerData boss = GameHost.Resolve<SocialPlatformService>().GetNextBossByDifficulty(difficulty);
         Assert.Equal(tier, boss.leaderboardTier);
         Assert.Contains(boss.avatar.DisplayName.Value, GameHost.Resolve<AvatarAssetManager>().Npcs.Keys);

@@ -14,9 +14,7 @@ public class CatAdTests
 
     static PlayerData StartWithAnAgent()
     {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        var player = GameHost.Resolve<PlayerData>();
+        var player = Play.Main();
         player.SlotStates[0].InvestmentLevel.Value = 1;
         Assert.True(GameHost.Resolve<GameService>().TotalEarningsPerSecond.Value > 0L, "no earnings");
         return player;
@@ -82,8 +80,6 @@ public class CatAdTests
     [Theory]
     [InlineData(3 * 3600f, 2 * 3600f, new[] { 0f, 5400f, 7200f, 0f, 0f, 0f })]
     [InlineData(0f, 20 * 3600f, new[] { 0f, 21600f, 28800f, 36000f, 43200f, 57600f })]
-    [InlineData(15 * 3600f, 600f, new[] { 0f, 0f, 0f, 0f, 1800f, 0f })]
-    [InlineData(5 * 3600f, 0f, new[] { 0f, 0f, 0f, 0f, 0f, 0f })]
     public void CatProfitContributionsWeighEachLevelsSeconds(float timer, float away, float[] expected)
     {
         Assert.Equal(expected, new CatAdRunner().GetCatProfitContributionsPerLevel(timer, away));

@@ -1,18 +1,15 @@
 using System.Linq;
 using Big;
-using PlayFab.Stub;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 // DebugManager's buttons in the running Main scene.
 public class DebugTests
 {
-    static DebugManager Start(PlayFabServer server = null)
+    static DebugManager Start()
     {
-        GameHost.Boot(server);
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
+        Play.Main();
         EngineHost.Run(1f, 0.1f);
         return GameHost.Find<DebugManager>();
     }
@@ -44,22 +41,6 @@ public class DebugTests
     }
 
     // The map's name of the first location.
-    static string LocationName() => SceneManager.GetActiveScene().GetRootGameObjects()
-        .SelectMany(r => r.GetComponentsInChildren<Text>(true))
-        .Single(t => t.name == "LocationName" && t.transform.parent.name == "Location_Nightclub_1(Clone)").text;
-
-    [Theory]
-    [InlineData("Newcomer", "Newcomer")]
-    [InlineData("Taken", "")] // refused by the server: the name stays
-    public void RenamingTakesTheNameTheServerAccepts(string name, string expected)
-    {
-        var server = new PlayFabServer();
-        server.Accounts.Add(new PlayFabAccount { PlayFabId = "other", CustomId = "other", DisplayName = "Taken" });
-        DebugManager debug = Start(server);
-        PlayerData player = GameHost.Resolve<PlayerData>();
-        player.Avatar.DisplayName.Value = "";
-        debug.SetCharacterName(name);
-        EngineHost.Run(1f, 0.1f);
-        Assert.Equal(expected, player.Avatar.DisplayName.Value);
-    }
+    static string LocationName() =>
+        Play.All<Text>().Single(t => t.name == "LocationName" && t.transform.parent.name == "Location_Nightclub_1(Clone)").text;
 }

@@ -10,23 +10,14 @@ using Xunit;
 // debug menu's tutorial skips.
 public class GoalsTests
 {
-    static PlayerData BootToMain()
-    {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        return GameHost.Resolve<PlayerData>();
-    }
-
-    static GoalBannerItem Banner() =>
-        UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
-            .SelectMany(r => r.GetComponentsInChildren<GoalBannerItem>(true)).Single(b => b.gameObject.name == "GoalBanner");
+    static GoalBannerItem Banner() => Play.All<GoalBannerItem>().Single(b => b.gameObject.name == "GoalBanner");
 
     static int Logged(string name) => Flurry.Instance.LoggedEvents.Count(e => e.EventName == name);
 
     [Fact]
     public void APlayerPastTheTutorialCompletesAnInvestAndAUIStateGoal()
     {
-        var player = BootToMain();
+        var player = Play.Main();
         var goals = GameHost.Resolve<PlayerGoals>();
         int completedEvents = 0;
         goals.GoalCompleted.Subscribe(_ => completedEvents++);
@@ -74,15 +65,14 @@ public class GoalsTests
     [InlineData(2, 3, 20, 1)]
     public void EveryFourthClaimGivesTheMegaReward(int stepBefore, int stepAfter, long gemReward, int megaRewards)
     {
-        var player = BootToMain();
+        var player = Play.Main();
         GameHost.Find<DebugManager>().SkipTutorial();
         EngineHost.Run(1.5f, 0.1f);
         player.PlayerGoalsMegaRewardStep.Value = stepBefore;
         player.PrestigeLikes.Value = 1000;
         long gems = player.Gems.Value;
         int owned = player.OwnedItems.Count;
-        var icon = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()
-            .SelectMany(r => r.GetComponentsInChildren<MegaRewardStepIcon>(true)).Single(i => i.gameObject.name == "MegaRewardStep3");
+        var icon = Play.All<MegaRewardStepIcon>().Single(i => i.gameObject.name == "MegaRewardStep3");
         Assert.False(icon.gameObject.activeSelf);
 
         player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 10;
@@ -99,7 +89,7 @@ public class GoalsTests
     [Fact]
     public void TheDebugMenuSkipsMoveTheTutorialStepAndTheGatedScreensFollow()
     {
-        var player = BootToMain();
+        var player = Play.Main();
         var debug = GameHost.Find<DebugManager>();
         var tutorial = GameHost.Resolve<TutorialService>();
         var goals = GameHost.Resolve<PlayerGoals>();

@@ -5,18 +5,14 @@ using Spine.Unity;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 // The map (locations, the ride cooldown, the map ad) and the stories.
 public class MapStoryTests
 {
-    static T[] All<T>() where T : Component =>
-        SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<T>(true)).ToArray();
-
     static Button LocationButton(string location) =>
-        All<LocationItem>().Single(l => l.transform.parent.name == location).GetComponentsInChildren<Button>(true).Single();
+        Play.All<LocationItem>().Single(l => l.transform.parent.name == location).GetComponentsInChildren<Button>(true).Single();
 
     // The clip an avatar under the AvatarManager plays now (null for none).
     static string Clip(string avatar) => GameHost.Find<AvatarManager>().GetComponentsInChildren<SkeletonAnimation>(true)
@@ -25,9 +21,7 @@ public class MapStoryTests
     [Fact]
     public void ChoosingALocationStartsTheRideCooldown()
     {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        var player = GameHost.Resolve<PlayerData>();
+        var player = Play.Main();
         float ride = GameHost.Resolve<GameSettings>().RideDuration;
         Assert.Equal("Nightclub", player.StreamingTheme.Value);
 
@@ -53,9 +47,7 @@ public class MapStoryTests
         double away = Time.realtimeSinceStartup + 1000;
         EngineHost.Run(2f, 0.1f);
         GameHost.Server.Clock = () => PlayFabServer.StartDate.AddSeconds(away + Time.realtimeSinceStartup);
-        GameHost.Boot(GameHost.Server);
-        Assert.True(GameHost.RunUntilMain(), "Main not reached on the second start");
-        player = GameHost.Resolve<PlayerData>();
+        player = Play.Main(server: GameHost.Server);
         Assert.InRange(player.RideTimer.Value, left - 1010, left - 1000);
 
         // A skipped map ad changes nothing; a watched one ends the cooldown and counts a ride.
@@ -74,9 +66,7 @@ public class MapStoryTests
     [Fact]
     public void ThePrestigeIntroStoryPlaysThroughItsOptionsOnce()
     {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        var player = GameHost.Resolve<PlayerData>();
+        var player = Play.Main();
         var ui = GameHost.Resolve<UIState>();
         var id = StoryService.PRESTIGE_INTRO_STORY;
         var steps = new List<string>();
@@ -89,7 +79,7 @@ public class MapStoryTests
         ui.CloseParentMenu("test");
         EngineHost.Run(2.5f, 0.1f);
         Assert.Equal(Menu.StorySequence, ui.ParentMenuOpen.Value);
-        var options = All<StoryOptionItem>().Where(o => o.gameObject.activeSelf).ToArray();
+        var options = Play.All<StoryOptionItem>().Where(o => o.gameObject.activeSelf).ToArray();
         EngineHost.Click(options[1].GetComponentInChildren<Button>().gameObject);
         EngineHost.Step(0.1f);
         Assert.Equal("Avatar_Talking", Clip("PlayerAvatar"));
@@ -99,29 +89,26 @@ public class MapStoryTests
         Assert.Equal(new[] { "", id, id + ".o1", id + ".r2", id + ".e1", id + ".e2", id + ".e3", "" }, steps);
         Assert.Contains(id, player.StoriesSeen);
         Assert.Equal(Menu.None, ui.ParentMenuOpen.Value);
-        Assert.Empty(All<StoryOptionItem>());
+        Assert.Empty(Play.All<StoryOptionItem>());
         Assert.Null(Clip("SuperstarAvatar"));
 
         // Not again after a restart with the bosses still at four.
         GameHost.Resolve<MainSaver>().Save(player, "test");
         EngineHost.Run(2f, 0.1f);
-        GameHost.Boot(GameHost.Server);
-        Assert.True(GameHost.RunUntilMain(), "Main not reached on the second start");
+        Play.Main(server: GameHost.Server);
         EngineHost.Run(3f, 0.1f);
         Assert.Equal(Menu.None, GameHost.Resolve<UIState>().ParentMenuOpen.Value);
     }
 
-    [Theory]
-    [InlineData(StoryService.PRESTIGE_AVAIL_STORY, 1, new[] { StoryCharacter.NPC })]
-    [InlineData(StoryService.BEACH_GYM_STORY_AFTER_PRESTIGE, 3, new[] { StoryCharacter.NPC, StoryCharacter.PLAYER })]
-    public void AMissingSpeakerDropsItsEndLine(string id, int options, StoryCharacter[] ends)
+    [Fact]
+    public void AMissingSpeakerDropsItsEndLine()
     {
-        var story = StoryConfigParser.parse()[id];
-        Assert.Equal(options, story.DialogueOptions.Count);
+        var story = StoryConfigParser.parse()[StoryService.BEACH_GYM_STORY_AFTER_PRESTIGE];
+        Assert.Equal(3, story.DialogueOptions.Count);
         story.StartSequence();
         story.NextState();
-        story.NextState(options);
-        foreach (var end in ends)
+        story.NextState(3);
+        foreach (var end in new[] { StoryCharacter.NPC, StoryCharacter.PLAYER })
         {
             story.NextState();
             Assert.Equal(end, story.Step.Value.Character);
@@ -133,9 +120,7 @@ public class MapStoryTests
     [Fact]
     public void TheNextSuperStarLocationFollowsTheStoriesThenTheTiers()
     {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        var player = GameHost.Resolve<PlayerData>();
+        var player = Play.Main();
         var tiers = GameHost.Resolve<FollowersLeaderboardService>();
         var next = new List<string>();
         GameHost.Resolve<MapService>().NextSuperStarLocation.Subscribe(next.Add);

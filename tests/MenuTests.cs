@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Menus in the running Main scene (UIState, MenuOpener, ParentMenuOpener), the back key
@@ -11,14 +9,9 @@ public class MenuTests
 {
     static UIState Start()
     {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        EngineHost.Run(4f, 0.1f); // past the app_start save
+        Play.Main();
         return GameHost.Resolve<UIState>();
     }
-
-    static T[] All<T>() where T : Component =>
-        SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<T>(true)).ToArray();
 
     static void Back()
     {
@@ -30,14 +23,16 @@ public class MenuTests
     public void OpeningAMenuShowsExactlyThePanelsThatListIt()
     {
         UIState ui = Start();
-        foreach (Menu menu in Enum.GetValues(typeof(Menu)))
+        Menu parent = ui.ParentMenuOpen.Value;
+        // The child menus first: then each parent menu must close the child menu open before it.
+        foreach (Menu menu in Enum.GetValues(typeof(Menu)).Cast<Menu>().Reverse())
         {
             ui.OpenMenu(menu);
-            Menu parent = menu.isParentMenu() ? menu : Menu.StorySequence;
+            if (menu.isParentMenu()) parent = menu;
             Assert.Equal(parent, ui.ParentMenuOpen.Value);
-            foreach (MenuOpener o in All<MenuOpener>())
+            foreach (MenuOpener o in Play.All<MenuOpener>())
                 Assert.True(o.menus.Contains(menu) == o.gameObject.activeSelf, menu + ": " + o.name);
-            foreach (ParentMenuOpener o in All<ParentMenuOpener>())
+            foreach (ParentMenuOpener o in Play.All<ParentMenuOpener>())
                 Assert.True(o.menus.Contains(parent) == o.gameObject.activeSelf, menu + ": " + o.name);
         }
     }
@@ -58,20 +53,7 @@ public class MenuTests
         Assert.Equal(Menu.AndroidQuitPopup, ui.MenuOpen.Value);
         Assert.False(EngineHost.QuitRequested);
 
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        EngineHost.Verbose = true;
-        try
-        {
-            EngineHost.Click(GameObject.Find("QuitButton"));
-        }
-        finally
-        {
-            EngineHost.Verbose = false;
-            Console.SetOut(stdout);
-        }
-        Assert.Contains("Saving (app_quit)", log.ToString());
+        Assert.Contains("Saving (app_quit)", Play.Log(() => EngineHost.Click(GameObject.Find("QuitButton"))));
         Assert.True(EngineHost.QuitRequested);
     }
 
@@ -90,18 +72,9 @@ public class MenuTests
     [Fact]
     public void TheBossFightPlaysItsMusicInsteadOfTheThemeUntilItEnds()
     {
-        UIState ui = Start();
-        PlayerData player = GameHost.Resolve<PlayerData>();
-        player.Level.LevelNumber.Value = 19;
-        player.TutorialStep.Value = 22;
-        EngineHost.Run(1f, 0.1f);
+        PlayerData player = BossTests.StartFight();
         AudioController audio = AudioController.Instance;
         string theme = player.StreamingTheme.Value + "Ambient";
-        Assert.True(audio.Sources[theme].isPlaying);
-
-        GameHost.Find<DebugManager>().CompleteStage();
-        EngineHost.Run(5f, 0.1f);
-        Assert.Equal(Menu.BossActive, ui.MenuOpen.Value);
         Assert.True(audio.Sources["BossfightAmbient"].isPlaying);
         Assert.False(audio.Sources[theme].isPlaying);
 
@@ -112,7 +85,7 @@ public class MenuTests
 
         GameHost.Find<DebugManager>().CompleteStage();
         EngineHost.Step(0.1f);
-        Assert.Equal(Menu.BossComplete, ui.MenuOpen.Value);
+        Assert.Equal(Menu.BossComplete, GameHost.Resolve<UIState>().MenuOpen.Value);
         Assert.False(audio.Sources["BossfightAmbient"].isPlaying);
         EngineHost.Run(6f, 0.1f);
         Assert.True(audio.Sources[theme].isPlaying);

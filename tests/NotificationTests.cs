@@ -14,12 +14,10 @@ public class NotificationTests
 {
     static PlayerData Start()
     {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
+        PlayerData player = Play.Main();
         GameHost.Resolve<TutorialService>().SkipAllTutorials();
         EngineHost.Run(1f, 0.1f);
-        EngineHost.Errors.Clear();
-        return GameHost.Resolve<PlayerData>();
+        return player;
     }
 
     static List<Notification> Scheduled() => AndroidNotifications.Scheduled.OrderBy(n => n.delay).ToList();
@@ -54,14 +52,16 @@ public class NotificationTests
     // createDayRetainedMessage offers gold and hires only when the projected gold covers them, and
     // a friend's action only with friends; one candidate is picked per timing.
     [Theory]
-    [InlineData(false, false)]
-    [InlineData(true, false)]
-    [InlineData(true, true)]
-    public void TheDayMessagesOfferOnlyWhatThePlayerWillHave(bool earning, bool friend)
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TheDayMessagesOfferOnlyWhatThePlayerWillHave(bool earningWithAFriend)
     {
         var player = Start();
-        if (earning) GameHost.Resolve<GameService>().EconomyRunners[1].myState.InvestmentLevel.Value = 1;
-        if (friend) player.FBPlayers["1"] = new FBPlayer { Name = "Anna" };
+        if (earningWithAFriend)
+        {
+            GameHost.Resolve<GameService>().EconomyRunners[1].myState.InvestmentLevel.Value = 1;
+            player.FBPlayers["1"] = new FBPlayer { Name = "Anna" };
+        }
         player.CatTimer.Value = 300f;
         EngineHost.Run(1f, 0.1f);
 
@@ -76,9 +76,9 @@ public class NotificationTests
         Assert.Contains("Your fans miss you! Come back and stream.", texts);
         Assert.Contains("The stage is waiting for you.", texts);
         // One projected amount per timing (24, 72, 168 hours).
-        Assert.Equal(earning ? 3 : 0, texts.Count(t => Regex.IsMatch(t, @"^Your agents earned [1-9][\d.]*K? coins\. Come and collect them!$")));
-        Assert.Equal(earning, texts.Any(t => Regex.IsMatch(t, @"^You can hire [1-9]\d* new agents now!$")));
-        Assert.Equal(friend, texts.Contains("Anna is streaming. Can you beat them?"));
+        Assert.Equal(earningWithAFriend ? 3 : 0, texts.Count(t => Regex.IsMatch(t, @"^Your agents earned [1-9][\d.]*K? coins\. Come and collect them!$")));
+        Assert.Equal(earningWithAFriend, texts.Any(t => Regex.IsMatch(t, @"^You can hire [1-9]\d* new agents now!$")));
+        Assert.Equal(earningWithAFriend, texts.Contains("Anna is streaming. Can you beat them?"));
     }
 
     [Fact]

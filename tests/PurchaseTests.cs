@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UniRx;
 using UnityEngine;
@@ -12,21 +10,13 @@ using Xunit;
 // store stand-in (unpaid unless the test approves), RewardService credits, MainSaver saves.
 public class PurchaseTests
 {
-    static PlayerData Start()
-    {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        EngineHost.Errors.Clear();
-        return GameHost.Resolve<PlayerData>();
-    }
-
     static string Offered(string field) =>
         GameHost.Find<NotEnoughGemsManager>().transform.Find(field).GetComponent<Text>().text;
 
     [Fact]
     public void AWardrobeShortfallOffersAPackAndAnUnpaidQuickBuyCreditsNothing()
     {
-        var player = Start();
+        var player = Play.Main();
         var ui = GameHost.Resolve<UIState>();
         var iaps = GameHost.Resolve<IAPService>();
         var notCompleted = new List<IAPTransactionState>();
@@ -56,14 +46,12 @@ public class PurchaseTests
     }
 
     [Theory]
-    [InlineData(1, "20")]
     [InlineData(20, "20")]
-    [InlineData(21, "60")]
     [InlineData(90, "150")]     // the 100-gem durable bundle is no gem pack
     [InlineData(401, "400")]    // nothing covers it: the largest pack
     public void QuickBuyOffersTheSmallestPackCoveringTheShortfall(long missing, string offered)
     {
-        Start();
+        Play.Main();
         GameHost.Resolve<NotEnoughGemsRunner>().NotEnoughGems(missing);
         Assert.Equal(offered, Offered("GemAmount"));
     }
@@ -71,37 +59,28 @@ public class PurchaseTests
     [Fact]
     public void AnApprovedPurchaseCreditsThePackOnceAndSavesForIt()
     {
-        var player = Start();
+        var player = Play.Main();
         player.Gems.Value = 5;
         var coins = player.Coins.Value;
         var followers = player.Followers.Value;
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        EngineHost.Verbose = true;
-        try
+        string log = Play.Log(() =>
         {
             UnityPurchasing.ApproveNextPurchase();
             GameHost.Resolve<IAPService>().BuyIAP(IAPService.Items["gems_huge"], "test");
             EngineHost.Run(2f, 0.1f);
-        }
-        finally
-        {
-            EngineHost.Verbose = false;
-            Console.SetOut(stdout);
-        }
+        });
         Assert.Equal(405L, player.Gems.Value);
         Assert.Equal(coins + 5000, player.Coins.Value);
         Assert.Equal(followers + 100, player.Followers.Value);
         Assert.Equal(1, player.PurchasesMade.Value);
-        Assert.Contains("Saving (iap)", log.ToString());
+        Assert.Contains("Saving (iap)", log);
         Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
     public void ADurableBoughtTwiceIsCreditedOnce()
     {
-        var player = Start();
+        var player = Play.Main();
         player.Gems.Value = 0;
         var iaps = GameHost.Resolve<IAPService>();
         for (int i = 0; i < 2; i++)

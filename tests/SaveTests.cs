@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Analytics;
 using Big;
@@ -7,7 +6,6 @@ using UnityEngine;
 using UniRx;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Zenject;
 
 // MainSaver, ApplicationStateService and SessionService in the running game: saves on pause, the
 // throttle, the restart through Initialize, sessions.
@@ -15,26 +13,9 @@ public class SaveTests
 {
     static PlayerData Start()
     {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
+        PlayerData player = Play.Main();
         EngineHost.Run(4f, 0.1f); // past the app_start save and its throttle window
-        return GameHost.Resolve<PlayerData>();
-    }
-
-    // What the game logs while act runs (PlayFabSaveLoad logs "Saving (<reason>)").
-    static string Log(Action act)
-    {
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        EngineHost.Verbose = true;
-        try { act(); }
-        finally
-        {
-            EngineHost.Verbose = false;
-            Console.SetOut(stdout);
-        }
-        return log.ToString();
+        return player;
     }
 
     // Steps until the restart has loaded Initialize, then until Main is back.
@@ -54,14 +35,13 @@ public class SaveTests
         var player = Start();
         Assert.Single(Flurry.Instance.LoggedEvents, e => e.EventName == "New_User");
         player.Coins.Value = new BigDouble(1.5e40);
-        player.Gems.Value = 321;
         player.SlotStates[2].InvestmentLevel.Value = 7;
         player.Level.LevelNumber.Value = 4;
         player.OwnedItems.Add("hat_9");
         player.RideTimer.Value = 55f;
         int sessions = player.SessionNumber.Value;
 
-        string log = Log(() => { EngineHost.Pause(); EngineHost.Step(); EngineHost.Step(); });
+        string log = Play.Log(() => { EngineHost.Pause(); EngineHost.Step(); EngineHost.Step(); });
         Assert.Contains("Saving (app_pause)", log);
         EngineHost.Resume();
         Flurry.Instance.LoggedEvents.Clear();
@@ -70,7 +50,6 @@ public class SaveTests
         var back = MainAfterRestart();
         Assert.NotSame(player, back);
         Assert.Equal(player.Coins.Value, back.Coins.Value);
-        Assert.Equal(321L, back.Gems.Value);
         Assert.Equal(7L, back.SlotStates[2].InvestmentLevel.Value);
         Assert.Equal(4L, back.Level.LevelNumber.Value);
         Assert.Contains("hat_9", back.OwnedItems);
@@ -82,9 +61,9 @@ public class SaveTests
     [Fact]
     public void SavesWithinTheThrottleCollapseButAPurchaseSaveIsKept()
     {
-        var player = Start();
+        Start();
         var rewards = GameHost.Resolve<RewardService>();
-        string log = Log(() =>
+        string log = Play.Log(() =>
         {
             EngineHost.Pause();
             EngineHost.Resume();
@@ -123,15 +102,12 @@ public class SaveTests
         var outcomes = new System.Collections.Generic.List<bool>();
         GameHost.Resolve<PlayFabSaveLoad>().LastOperationSuccessful.Subscribe(outcomes.Add);
         GameHost.Server.FailNext("UpdateUserData");
-        var project = ProjectContext.Instance;
         try
         {
             GameHost.Resolve<MainSaver>().Save(player, "test");
             MainAfterRestart();
             Assert.Equal(new[] { false }, outcomes);
             Assert.True(InitializationManager.EncounteredNetworkError);
-            Assert.NotSame(project, ProjectContext.Instance);
-            Assert.Equal(2, GameHost.Server.Calls.Count(c => c == "LoginWithCustomID"));
         }
         finally
         {

@@ -13,10 +13,7 @@ public class SocialTests
 {
     static PlayerData Start()
     {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        EngineHost.Errors.Clear();
-        var player = GameHost.Resolve<PlayerData>();
+        var player = Play.Main();
         player.TutorialStep.Value = 1;
         EngineHost.Run(1f, 0.1f);
         return player;

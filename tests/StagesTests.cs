@@ -1,6 +1,5 @@
 using System.Linq;
 using Big;
-using PlayFab.Stub;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,19 +8,10 @@ using Xunit;
 // table's rules and the activity of each level.
 public class StagesTests
 {
-    static PlayerData Start(string settings = "{}")
-    {
-        var server = new PlayFabServer();
-        server.TitleData["Settings"] = settings;
-        GameHost.Boot(server);
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        return GameHost.Resolve<PlayerData>();
-    }
-
     [Fact]
     public void LikesCompleteStagesAndLevelsWithTheirCoins()
     {
-        PlayerData player = Start("{\"LikeGradient\":100,\"LikeExponent\":1,\"LikeIntersect\":0,\"CoinsPerLike\":0.5,\"StagesInNormalLevels\":2}");
+        PlayerData player = Play.Main("{\"LikeGradient\":100,\"LikeExponent\":1,\"LikeIntersect\":0,\"CoinsPerLike\":0.5,\"StagesInNormalLevels\":2}");
         player.TutorialStep.Value = 18;
         var debug = GameHost.Find<DebugManager>();
         BigDouble coins = player.Coins.Value;
@@ -55,7 +45,7 @@ public class StagesTests
     [InlineData(20, 4 * 51695, LevelType.boss)]
     public void LevelsNeedLikesFromTheSettings(long level, long likes, LevelType type)
     {
-        Start();
+        Play.Main();
         LevelData ld = GameHost.Resolve<LevelRunner>().LevelDatas.Data(level);
         Assert.Equal(((BigDouble)likes, type, 1), (ld.LikesToCompleteStage, ld.Type, ld.Stages));
     }
@@ -66,7 +56,7 @@ public class StagesTests
     [InlineData("Singing", "Singing", "Singing", "Dancing", "Singing")]
     public void EachRunOfFiveLevelsStreamsOneActivity(string owned, string newActivity, string level1, string level6, string level11)
     {
-        PlayerData player = Start();
+        PlayerData player = Play.Main();
         var levels = GameHost.Resolve<LevelRunner>();
         if (owned != null)
             player.OwnedActivities.Add(owned);

@@ -1,11 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
 using PlayFab.Stub;
+using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-
 
 // The start as the example does it: Initialize logs in to the PlayFab stand-in and loads Main.
 public class StartTests
@@ -13,24 +12,16 @@ public class StartTests
     [Fact]
     public void MainStartsWithThePlayerTheServerHolds()
     {
-        var server = new PlayFabServer();
-        server.TitleData["Settings"] = "{\"CatDuration\":1234}";
-        GameHost.Boot(server);
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
+        PlayerData player = Play.Main("{\"CatDuration\":1234}");
+        PlayFabAccount account = GameHost.Server.Accounts.Single();
         Assert.Equal(1234f, GameHost.Resolve<GameSettings>().CatDuration);
-        var player = GameHost.Resolve<PlayerData>();
-        Assert.Equal(server.Accounts.Single().PlayFabId, player.playerId);
+        Assert.Equal(account.PlayFabId, player.playerId);
         Assert.NotEqual(0L, player.InstallTime);
 
-        player.Gems.Value = 77;
-        GameHost.Resolve<MainSaver>().Save(player, "test");
-        EngineHost.Run(2f, 0.1f);
-        server.Accounts.Single().DisplayName = "Tester";
-
-        GameHost.Boot(server);
-        Assert.True(GameHost.RunUntilMain(), "Main not reached on the second start");
-        player = GameHost.Resolve<PlayerData>();
-        Assert.Single(server.Accounts);
+        account.UserData["Currencies"] = "{\"Gems\":77}";
+        account.DisplayName = "Tester";
+        player = Play.Main(server: GameHost.Server);
+        Assert.Single(GameHost.Server.Accounts);
         Assert.Equal(77L, player.Gems.Value);
         Assert.Equal("Tester", player.Avatar.DisplayName.Value);
     }
@@ -40,20 +31,45 @@ public class StartTests
     {
         var server = new PlayFabServer();
         server.TitleData["Settings"] = "{\"MinimumSupportedVersionAndroid\":\"2.0\"}";
-        var log = new StringWriter();
-        TextWriter stderr = Console.Error;
-        Console.SetError(log);
-        try
+        string log = Play.Log(() =>
         {
             GameHost.Boot(server, () => EngineHost.ApplicationVersion = "1.9.9");
             Assert.False(GameHost.RunUntilMain(20f), "Main reached");
+        });
+        Assert.Equal("Initialize", SceneManager.GetActiveScene().name);
+        Assert.Contains(nameof(VersionMismatchException), log);
+        Assert.Equal(1, server.Calls.Count(c => c == "LoginWithCustomID"));
+    }
+
+    [Fact]
+    public void AStartThatMeetsAServerErrorTriesAgain()
+    {
+        var server = new PlayFabServer();
+        server.FailNext("GetTime");
+        InitializationManager.EncounteredNetworkError = false;
+        try
+        {
+            Play.Main(server: server);
+            Assert.True(InitializationManager.EncounteredNetworkError);
+            Assert.Equal(2, server.Calls.Count(c => c == "LoginWithCustomID"));
         }
         finally
         {
-            Console.SetError(stderr);
+            InitializationManager.EncounteredNetworkError = false;
         }
-        Assert.Equal("Initialize", SceneManager.GetActiveScene().name);
-        Assert.Contains(nameof(VersionMismatchException), log.ToString());
-        Assert.Equal(1, server.Calls.Count(c => c == "LoginWithCustomID"));
+    }
+
+    [Fact]
+    public void AnErrorAnswerIsAPlayFabException()
+    {
+        var server = new PlayFabServer();
+        server.Accounts.Add(new PlayFabAccount { PlayFabId = "B", CustomId = "device-b", DisplayName = "Star" });
+        Play.Main(server: server);
+        Exception error = null;
+
+        GameHost.Resolve<PlayFabClient>().UpdateUserDisplayName("Star").Subscribe(_ => { }, e => error = e);
+        EngineHost.Run(1f, 0.1f);
+
+        Assert.Equal(PlayFabError.NICKNAME_NOT_AVAILABLE, Assert.IsType<PlayFabException>(error).error);
     }
 }

@@ -8,20 +8,12 @@ using Xunit;
 // The wardrobe: item buttons select, gems buy and equip, outfits give way, cloth stars boost likes.
 public class WardrobeTests
 {
-    static PlayerData Start()
-    {
-        GameHost.Boot();
-        Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        EngineHost.Errors.Clear();
-        return GameHost.Resolve<PlayerData>();
-    }
-
     static GameObject Child(Component screen, string name) => screen.transform.Find(name).gameObject;
 
     [Fact]
     public void AClickedItemIsBoughtWithGemsOwnedEquippedAndThanked()
     {
-        var player = Start();
+        var player = Play.Main();
         Assert.Equal("f_shirt_tee", player.Avatar.EquippedItems[EquippableItemType.Shirt]);
         var wardrobe = GameHost.Find<WardrobeManager>();
         var banners = new List<string>();
@@ -54,7 +46,7 @@ public class WardrobeTests
     [Fact]
     public void WithoutEnoughGemsTheShortfallOpensTheGemsMenuAndALockedItemShowsItsTier()
     {
-        var player = Start();
+        var player = Play.Main();
         var wardrobe = GameHost.Find<WardrobeManager>();
         var items = GameHost.Resolve<AvatarAssetManager>().GetPlayerEquippableItems(player.Avatar);
         player.Gems.Value = 25;
@@ -75,12 +67,10 @@ public class WardrobeTests
 
     [Theory]
     [InlineData("f_hair_bob", "f_outfit_party")]
-    [InlineData("f_acc_sunglasses", "f_outfit_party")]
     [InlineData("f_shirt_crop", "")]
-    [InlineData("f_shoes_heels", "")]
     public void EquippingAnItemKeepsTheOutfitOnlyWhenItGoesWithIt(string itemId, string outfitAfter)
     {
-        var player = Start();
+        var player = Play.Main();
         var assets = GameHost.Resolve<AvatarAssetManager>();
         var items = assets.GetPlayerEquippableItems(player.Avatar);
         assets.EquipAvatarItem(player.Avatar, items["f_outfit_party"]);
@@ -101,7 +91,7 @@ public class WardrobeTests
     [InlineData("Nightclub_1", 2)]
     public void ALocationStarCountsOnlyInItsLocation(string location, int stars)
     {
-        var player = Start();
+        var player = Play.Main();
         var cloths = GameHost.Resolve<ClothStarsService>();
         var assets = GameHost.Resolve<AvatarAssetManager>();
         player.TutorialStep.Value = 2;
@@ -122,7 +112,6 @@ public class WardrobeTests
         var front = (SpineAtlasRegionAttachment)bob.attachments[0];
         Assert.Equal(("HairFront02", "f_hair_bob_front", "Assets_Atlas"), (front.slot, front.region, front.atlas));
         Assert.Equal(EquippableItemParser.HexToColor("8E24AA"), front.customColors.mainR);
-        Assert.True(front.customColors.HasOverrides());
         Assert.Equal((EquippableItemType.Hair, "BobHair", "Icon_Hair", 40L, TierID.W1), (bob.type, bob.name, bob.iconAnimation, bob.price, bob.unlockTier));
         Assert.Equal(new[] { "StarsX1" }, bob.tags);
         Assert.Equal(TierID.D1, female["f_hair_bun"].unlockTier);

@@ -8,8 +8,6 @@ public class MaxSdk
 {
     public struct Reward
     {
-        public string Label;
-        public int Amount;
     }
 
     public static void InitializeSdk()
@@ -35,7 +33,7 @@ public static class MaxSdkCallbacks
 
     internal static void RewardedAdWatched(string adUnitIdentifier)
     {
-        OnRewardedAdReceivedRewardEvent?.Invoke(adUnitIdentifier, new MaxSdk.Reward { Label = "reward", Amount = 1 });
+        OnRewardedAdReceivedRewardEvent?.Invoke(adUnitIdentifier, new MaxSdk.Reward());
         OnRewardedAdHiddenEvent?.Invoke(adUnitIdentifier);
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Area730 Android local notifications plugin (Area730.Notifications): keeps the scheduled list.
 // Read-out for hosts/tests: AndroidNotifications.Scheduled (scheduling an id again replaces that entry).
+// Only the id, the body and the delay are kept.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -9,18 +10,9 @@ namespace Area730.Notifications
     public class Notification
     {
         public int id;
-        public string title;
         public string body;
         /// <summary>Time from scheduling to showing.</summary>
         public TimeSpan delay;
-        public string ticker;
-        public string smallIcon;
-        public string largeIcon;
-        public string color;
-
-        internal Notification Copy() => (Notification)MemberwiseClone();
-
-        public override string ToString() => id + ": " + title + " - " + body + " (in " + delay + ")";
     }
 
     public class NotificationBuilder
@@ -29,18 +21,18 @@ namespace Area730.Notifications
 
         public NotificationBuilder(int id, string title, string body)
         {
-            notification = new Notification { id = id, title = title, body = body };
+            notification = new Notification { id = id, body = body };
         }
 
-        public NotificationBuilder setSmallIcon(string smallIcon) { notification.smallIcon = smallIcon; return this; }
-        public NotificationBuilder setLargeIcon(string largeIcon) { notification.largeIcon = largeIcon; return this; }
-        public NotificationBuilder setColor(string color) { notification.color = color; return this; }
-        public NotificationBuilder setTicker(string ticker) { notification.ticker = ticker; return this; }
+        public NotificationBuilder setSmallIcon(string smallIcon) => this;
+        public NotificationBuilder setLargeIcon(string largeIcon) => this;
+        public NotificationBuilder setColor(string color) => this;
+        public NotificationBuilder setTicker(string ticker) => this;
         public NotificationBuilder setDelay(TimeSpan delay) { notification.delay = delay; return this; }
 
         public Notification build()
         {
-            return notification.Copy();
+            return notification;
         }
     }
 

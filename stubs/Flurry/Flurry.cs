@@ -1,6 +1,6 @@
-// Stand-in for the Flurry Analytics plugin for Unity (namespace Analytics): keeps what it is given.
-// Read-outs for hosts/tests on Flurry.Instance: LoggedEvents (parameters copied at the call),
-// UserId, AppVersion, SessionStarted, IosApiKey, AndroidApiKey. A reset makes a fresh Instance.
+// Stand-in for the Flurry Analytics plugin for Unity (namespace Analytics): keeps the logged events.
+// Read-out for hosts/tests: Flurry.Instance.LoggedEvents (parameters copied at the call). A reset
+// makes a fresh Instance.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
@@ -12,33 +12,22 @@ namespace Analytics
 
         public readonly List<(string EventName, Dictionary<string, string> Parameters)> LoggedEvents =
             new List<(string, Dictionary<string, string>)>();
-        public string UserId { get; private set; }
-        public string AppVersion { get; private set; }
-        public bool SessionStarted { get; private set; }
-        public string IosApiKey { get; private set; }
-        public string AndroidApiKey { get; private set; }
 
         public void StartSession(string iosApiKey, string androidApiKey)
         {
-            IosApiKey = iosApiKey;
-            AndroidApiKey = androidApiKey;
-            SessionStarted = true;
         }
 
         public void LogAppVersion(string version)
         {
-            AppVersion = version;
         }
 
         public void LogUserID(string id)
         {
-            UserId = id;
         }
 
         public void LogEvent(string eventName, Dictionary<string, string> parameters)
         {
-            LoggedEvents.Add((eventName,
-                parameters == null ? new Dictionary<string, string>() : new Dictionary<string, string>(parameters)));
+            LoggedEvents.Add((eventName, new Dictionary<string, string>(parameters)));
         }
 
 #pragma warning disable CA2255

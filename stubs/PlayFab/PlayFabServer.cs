@@ -1,8 +1,9 @@
 // Stand-in for the PlayFab game server: an in-process handler for the client API calls the game makes
 // (LoginWithCustomID, LoginWithFacebook, GetTime, UpdateUserTitleDisplayName, GetUserData,
 // UpdateUserData, UpdatePlayerStatistics, LinkFacebookAccount), answering PlayFab's JSON envelope
-// from memory. Host hook: `ObservableWWW.RegisterHandler(host, server.Handle)`; keep the object to
-// keep the accounts across game restarts.
+// ("data", or "error" and "errorMessage") from memory. Host hook:
+// `ObservableWWW.RegisterHandler(host, server.Handle)`; keep the object to keep the accounts across
+// game restarts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +22,6 @@ namespace PlayFab.Stub
         public string CustomId;
         public string FacebookId;
         public string DisplayName;
-        public DateTime Created;
         public readonly Dictionary<string, string> UserData = new Dictionary<string, string>();
         public uint DataVersion;
         public readonly Dictionary<string, int> Statistics = new Dictionary<string, int>();
@@ -40,50 +40,35 @@ namespace PlayFab.Stub
         public readonly List<string> Calls = new List<string>();
 
         readonly Dictionary<string, PlayFabAccount> tickets = new Dictionary<string, PlayFabAccount>();
-        readonly List<(string Api, string Error)> failures = new List<(string, string)>();
-        int ticketCount;
+        readonly List<string> failures = new List<string>();
         // Quotes inside string values stay \" (as PlayFab writes them), not \u0022.
         static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-
-        static readonly Dictionary<string, int> ErrorCodes = new Dictionary<string, int> {
-            { "InvalidParams", 1000 }, { "AccountNotFound", 1001 }, { "AccountAlreadyLinked", 1011 },
-            { "LinkedAccountAlreadyClaimed", 1012 }, { "NameNotAvailable", 1058 },
-            { "NotAuthenticated", 1074 }, { "ServiceUnavailable", 1123 }, { "ProfaneDisplayName", 1259 },
-        };
 
         public PlayFabAccount FindByCustomId(string customId)
         {
             return Accounts.FirstOrDefault(a => a.CustomId == customId);
         }
 
-        /// <summary>The next call to api (a name like "UpdateUserData") answers this PlayFab error.</summary>
-        public void FailNext(string api, string error = "ServiceUnavailable", int times = 1)
+        /// <summary>The next call to api (a name like "UpdateUserData") answers ServiceUnavailable.</summary>
+        public void FailNext(string api)
         {
-            for (int i = 0; i < times; i++)
-                failures.Add((api, error));
+            failures.Add(api);
         }
 
         public WWWResponse Handle(WWWRequest request)
         {
             var api = request.Url.Substring(request.Url.LastIndexOf('/') + 1);
             Calls.Add(api);
-            var body = (string.IsNullOrEmpty(request.Body) ? null : JsonNode.Parse(request.Body)) as JsonObject ?? new JsonObject();
-            var failure = failures.FindIndex(f => f.Api == api);
-            if (failure >= 0)
-            {
-                var error = failures[failure].Error;
-                failures.RemoveAt(failure);
-                return Error(error, "Failure requested by the test");
-            }
+            var body = (JsonObject)JsonNode.Parse(request.Body);
+            if (failures.Remove(api))
+                return Error("ServiceUnavailable", "Failure requested by the test");
             if (api == "LoginWithCustomID")
                 return Login(body, a => a.CustomId == (string)body["CustomId"], a => a.CustomId = (string)body["CustomId"]);
             if (api == "LoginWithFacebook")
                 return Login(body, a => a.FacebookId != null && a.FacebookId == (string)body["AccessToken"], a => a.FacebookId = (string)body["AccessToken"]);
 
-            string ticket = null;
-            request.Headers?.TryGetValue("X-Authorization", out ticket);
-            if (ticket == null || !tickets.TryGetValue(ticket, out var account))
-                return Error("NotAuthenticated", "This API method does not allow anonymous callers.", 401);
+            if (!request.Headers.TryGetValue("X-Authorization", out var ticket) || !tickets.TryGetValue(ticket, out var account))
+                return Error("NotAuthenticated", "This API method does not allow anonymous callers.");
 
             switch (api)
             {
@@ -98,28 +83,20 @@ namespace PlayFab.Stub
                     account.DisplayName = name;
                     return Ok(new JsonObject { ["DisplayName"] = name });
                 case "GetUserData":
-                    var keys = body["Keys"] is JsonArray list ? list.Select(k => (string)k).ToList() : account.UserData.Keys.ToList();
-                    return Ok(new JsonObject { ["Data"] = Records(account, keys), ["DataVersion"] = account.DataVersion });
+                    return Ok(new JsonObject { ["Data"] = Records(account, ((JsonArray)body["Keys"]).Select(k => (string)k)) });
                 case "UpdateUserData":
-                    foreach (var pair in body["Data"] as JsonObject ?? new JsonObject())
-                    {
-                        if (pair.Value == null)
-                            account.UserData.Remove(pair.Key);
-                        else
-                            account.UserData[pair.Key] = (string)pair.Value;
-                    }
-                    foreach (var key in body["KeysToRemove"] as JsonArray ?? new JsonArray())
-                        account.UserData.Remove((string)key);
+                    foreach (var pair in (JsonObject)body["Data"])
+                        account.UserData[pair.Key] = (string)pair.Value;
                     account.DataVersion++;
                     return Ok(new JsonObject { ["DataVersion"] = account.DataVersion });
                 case "UpdatePlayerStatistics":
-                    foreach (var statistic in body["Statistics"] as JsonArray ?? new JsonArray())
+                    foreach (var statistic in (JsonArray)body["Statistics"])
                         account.Statistics[(string)statistic["StatisticName"]] = (int)statistic["Value"];
                     return Ok(new JsonObject());
-                case "LinkFacebookAccount":
+                default: // LinkFacebookAccount
                     var facebookId = (string)body["AccessToken"];
                     var holder = Accounts.FirstOrDefault(a => a != account && a.FacebookId == facebookId);
-                    bool force = body["ForceLink"] != null && (bool)body["ForceLink"];
+                    bool force = (bool)body["ForceLink"];
                     if (holder != null && !force)
                         return Error("LinkedAccountAlreadyClaimed", "Linked account already claimed");
                     if (account.FacebookId != null && account.FacebookId != facebookId && !force)
@@ -128,104 +105,60 @@ namespace PlayFab.Stub
                         holder.FacebookId = null;
                     account.FacebookId = facebookId;
                     return Ok(new JsonObject());
-                default:
-                    return Error("InvalidParams", "Unknown API " + api, 404);
             }
         }
 
+        /// <summary>Answers the session ticket, the PlayFabId and the InfoResultPayload (AccountInfo, UserData, TitleData).</summary>
         WWWResponse Login(JsonObject body, Func<PlayFabAccount, bool> match, Action<PlayFabAccount> setId)
         {
             var account = Accounts.FirstOrDefault(match);
-            bool created = false;
             if (account == null)
             {
-                if (body["CreateAccount"] == null || !(bool)body["CreateAccount"])
+                if (!(bool)body["CreateAccount"])
                     return Error("AccountNotFound", "User not found");
-                account = new PlayFabAccount { PlayFabId = (Accounts.Count + 1).ToString("X16"), Created = Clock() };
+                account = new PlayFabAccount { PlayFabId = (Accounts.Count + 1).ToString("X16") };
                 setId(account);
                 Accounts.Add(account);
-                created = true;
             }
-            var ticket = account.PlayFabId + "-" + (++ticketCount);
+            var ticket = account.PlayFabId + "-" + (tickets.Count + 1);
             tickets[ticket] = account;
-            var data = new JsonObject {
+            var titleInfo = new JsonObject();
+            if (account.DisplayName != null)
+                titleInfo["DisplayName"] = account.DisplayName;
+            var accountInfo = new JsonObject { ["PlayFabId"] = account.PlayFabId, ["TitleInfo"] = titleInfo };
+            if (account.FacebookId != null)
+                accountInfo["FacebookInfo"] = new JsonObject { ["FacebookId"] = account.FacebookId };
+            var titleData = new JsonObject();
+            foreach (var pair in TitleData)
+                titleData[pair.Key] = pair.Value;
+            return Ok(new JsonObject {
                 ["SessionTicket"] = ticket,
                 ["PlayFabId"] = account.PlayFabId,
-                ["NewlyCreated"] = created,
-            };
-            if (body["InfoRequestParameters"] is JsonObject info)
-                data["InfoResultPayload"] = Payload(account, info);
-            return Ok(data);
-        }
-
-        JsonObject Payload(PlayFabAccount account, JsonObject info)
-        {
-            var payload = new JsonObject();
-            if (Asked(info, "GetUserAccountInfo"))
-            {
-                var titleInfo = new JsonObject { ["Created"] = account.Created.ToString("o") };
-                if (account.DisplayName != null)
-                    titleInfo["DisplayName"] = account.DisplayName;
-                var accountInfo = new JsonObject {
-                    ["PlayFabId"] = account.PlayFabId,
-                    ["Created"] = account.Created.ToString("o"),
-                    ["TitleInfo"] = titleInfo,
-                };
-                if (account.CustomId != null)
-                    accountInfo["CustomIdInfo"] = new JsonObject { ["CustomId"] = account.CustomId };
-                if (account.FacebookId != null)
-                    accountInfo["FacebookInfo"] = new JsonObject { ["FacebookId"] = account.FacebookId };
-                payload["AccountInfo"] = accountInfo;
-            }
-            if (Asked(info, "GetUserData"))
-            {
-                payload["UserData"] = Records(account, account.UserData.Keys);
-                payload["UserDataVersion"] = account.DataVersion;
-            }
-            if (Asked(info, "GetTitleData"))
-            {
-                var titleData = new JsonObject();
-                foreach (var pair in TitleData)
-                    titleData[pair.Key] = pair.Value;
-                payload["TitleData"] = titleData;
-            }
-            if (Asked(info, "GetPlayerStatistics"))
-                payload["PlayerStatistics"] = new JsonArray(account.Statistics
-                    .Select(s => (JsonNode)new JsonObject { ["StatisticName"] = s.Key, ["Value"] = s.Value, ["Version"] = 0 }).ToArray());
-            return payload;
-        }
-
-        static bool Asked(JsonObject info, string flag)
-        {
-            return info[flag] != null && (bool)info[flag];
+                ["InfoResultPayload"] = new JsonObject {
+                    ["AccountInfo"] = accountInfo,
+                    ["UserData"] = Records(account, account.UserData.Keys),
+                    ["TitleData"] = titleData,
+                },
+            });
         }
 
         static JsonObject Records(PlayFabAccount account, IEnumerable<string> keys)
         {
             var records = new JsonObject();
             foreach (var key in keys.Where(account.UserData.ContainsKey))
-                records[key] = new JsonObject { ["Value"] = account.UserData[key], ["Permission"] = "Private" };
+                records[key] = new JsonObject { ["Value"] = account.UserData[key] };
             return records;
         }
 
         static WWWResponse Ok(JsonObject data)
         {
-            var envelope = new JsonObject { ["code"] = 200, ["status"] = "OK", ["data"] = data };
-            return new WWWResponse { StatusCode = 200, Text = envelope.ToJsonString(Json) };
+            return new WWWResponse { StatusCode = 200, Text = new JsonObject { ["data"] = data }.ToJsonString(Json) };
         }
 
-        static WWWResponse Error(string error, string message, int status = 400)
+        static WWWResponse Error(string error, string message)
         {
-            int code;
-            ErrorCodes.TryGetValue(error, out code);
-            var envelope = new JsonObject {
-                ["code"] = status,
-                ["status"] = status == 401 ? "Unauthorized" : status == 404 ? "NotFound" : "BadRequest",
-                ["error"] = error,
-                ["errorCode"] = code,
-                ["errorMessage"] = message,
-            };
-            return new WWWResponse { StatusCode = status, Text = envelope.ToJsonString(Json) };
+            var envelope = new JsonObject { ["error"] = error, ["errorMessage"] = message };
+            return new WWWResponse { StatusCode = 400, Text = envelope.ToJsonString(Json) };
         }
     }
 }

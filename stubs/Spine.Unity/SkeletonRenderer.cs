@@ -1,7 +1,7 @@
 // Stand-in for the Spine Unity runtime (spine-unity 3.x): skeleton components, plain data holders, no rendering.
 // SkeletonRenderer builds its Skeleton from skeletonDataAsset when first needed; SkeletonAnimation
-// and SkeletonGraphic advance their AnimationState by Time.deltaTime in the engine's Update (and by
-// hand through Update(float)); LateUpdate (the mesh rebuild) does nothing.
+// advances its AnimationState by Time.deltaTime in the engine's Update, SkeletonGraphic only through
+// Update(float); LateUpdate (the mesh rebuild) does nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,52 +17,23 @@ namespace Spine.Unity
     {
         public SkeletonDataAsset skeletonDataAsset;
 
-        [NonSerialized] private Skeleton skeleton;
-        private readonly Dictionary<Material, Material> customMaterialOverride = new Dictionary<Material, Material>();
-        private readonly Dictionary<Slot, Material> customSlotMaterials = new Dictionary<Slot, Material>();
+        private Skeleton skeleton;
 
-        public Skeleton Skeleton
-        {
-            get
-            {
-                if (skeleton == null) Initialize(false);
-                return skeleton;
-            }
-        }
+        public Skeleton Skeleton => skeleton ??= SkeletonDataAsset.NewSkeleton(skeletonDataAsset);
 
         /// <summary>Atlas material -> material drawn instead (kept, not drawn).</summary>
-        public Dictionary<Material, Material> CustomMaterialOverride => customMaterialOverride;
+        public Dictionary<Material, Material> CustomMaterialOverride { get; } = new Dictionary<Material, Material>();
         /// <summary>Slot -> material drawn for that slot (kept, not drawn).</summary>
-        public Dictionary<Slot, Material> CustomSlotMaterials => customSlotMaterials;
+        public Dictionary<Slot, Material> CustomSlotMaterials { get; } = new Dictionary<Slot, Material>();
 
-        /// <summary>Builds the skeleton from skeletonDataAsset (again when overwrite).</summary>
-        public virtual void Initialize(bool overwrite)
-        {
-            if (skeleton != null && !overwrite) return;
-            skeleton = SkeletonDataAsset.NewSkeleton(skeletonDataAsset);
-            customSlotMaterials.Clear();
-        }
-
-        public virtual void LateUpdate() { }
+        public void LateUpdate() { }
     }
 
     public class SkeletonAnimation : SkeletonRenderer
     {
-        [NonSerialized] public AnimationState state;
-
-        public SkeletonAnimation()
-        {
-            state = new AnimationState(() => Skeleton.Data);
-        }
+        [NonSerialized] public AnimationState state = new AnimationState();
 
         public AnimationState AnimationState => state;
-
-        public override void Initialize(bool overwrite)
-        {
-            bool rebuilt = overwrite;
-            base.Initialize(overwrite);
-            if (rebuilt) state.ClearTracks();
-        }
 
         // Unity message: one frame.
         private void Update()
@@ -76,46 +47,13 @@ namespace Spine.Unity
         }
     }
 
-    public class SkeletonGraphic : MonoBehaviour, ISkeletonComponent
+    public class SkeletonGraphic : MonoBehaviour
     {
-        public SkeletonDataAsset skeletonDataAsset;
+        public AnimationState AnimationState { get; } = new AnimationState();
 
-        [NonSerialized] private Skeleton skeleton;
-        private readonly AnimationState state;
-
-        public SkeletonGraphic()
+        public void Update(float deltaTime)
         {
-            state = new AnimationState(() => Skeleton.Data);
-        }
-
-        public Skeleton Skeleton
-        {
-            get
-            {
-                if (skeleton == null) Initialize(false);
-                return skeleton;
-            }
-        }
-
-        public AnimationState AnimationState => state;
-
-        public void Initialize(bool overwrite)
-        {
-            if (skeleton != null && !overwrite) return;
-            bool rebuilt = skeleton != null;
-            skeleton = SkeletonDataAsset.NewSkeleton(skeletonDataAsset);
-            if (rebuilt) state.ClearTracks();
-        }
-
-        // Unity message: one frame.
-        private void Update()
-        {
-            Update(Time.deltaTime);
-        }
-
-        public virtual void Update(float deltaTime)
-        {
-            state.Update(deltaTime);
+            AnimationState.Update(deltaTime);
         }
 
         public void LateUpdate() { }
@@ -123,12 +61,7 @@ namespace Spine.Unity
 
     public static class SkeletonExtensions
     {
-        public static void SetColor(this Slot slot, Color color)
-        {
-            slot.R = color.r;
-            slot.G = color.g;
-            slot.B = color.b;
-            slot.A = color.a;
-        }
+        /// <summary>Slot colours are not kept (nothing reads them back).</summary>
+        public static void SetColor(this Slot slot, Color color) { }
     }
 }

@@ -1,67 +1,27 @@
 // Stand-in for the Spine runtime (spine-csharp): plain data holders, no rendering.
 // Skeleton data (slots, animations, default skin) and attachments. No bones, meshes or timelines:
-// an animation is a name and a duration. The lower-case fields that spine-csharp keeps internal
+// an animation is a name. The lower-case fields that spine-csharp keeps internal
 // (SkeletonData.defaultSkin, SlotData.name, Animation.name) are public here because the game reads them.
-using System;
 using System.Collections.Generic;
 
 namespace Spine
 {
     public class SkeletonData
     {
-        public string name;
         public Skin defaultSkin;
-        internal float defaultAnimationDuration = 1f;
-        private readonly ExposedList<SlotData> slots = new ExposedList<SlotData>();
-        private readonly ExposedList<Animation> animations = new ExposedList<Animation>();
 
-        public SkeletonData() : this(null) { }
-
-        /// <param name="pageRendererObject">Gives the atlas page's renderer object (a Material) of new attachments.</param>
-        internal SkeletonData(Func<object> pageRendererObject)
+        /// <param name="pageRendererObject">The atlas page's renderer object (a Material) of new attachments.</param>
+        internal SkeletonData(object pageRendererObject)
         {
-            defaultSkin = new Skin("default", pageRendererObject);
+            defaultSkin = new Skin(pageRendererObject);
         }
 
-        public string Name => name;
-        public ExposedList<SlotData> Slots => slots;
-        public ExposedList<Animation> Animations => animations;
+        public List<SlotData> Slots { get; } = new List<SlotData>();
+        public List<Animation> Animations { get; } = new List<Animation>();
         public Skin DefaultSkin => defaultSkin;
 
-        internal void AddSlot(string slotName) => slots.Add(new SlotData(slots.Count, slotName));
-
-        internal Animation AddAnimation(string animationName, float duration)
-        {
-            var animation = new Animation(animationName, duration);
-            animations.Add(animation);
-            return animation;
-        }
-
-        public SlotData FindSlot(string slotName)
-        {
-            int index = FindSlotIndex(slotName);
-            return index < 0 ? null : slots.Items[index];
-        }
-
         /// <summary>-1 when the skeleton has no slot of that name.</summary>
-        public int FindSlotIndex(string slotName)
-        {
-            for (int i = 0; i < slots.Count; i++)
-                if (slots.Items[i].name == slotName) return i;
-            return -1;
-        }
-
-        /// <summary>Null when no animation of that name exists (yet).</summary>
-        public Animation FindAnimation(string animationName)
-        {
-            for (int i = 0; i < animations.Count; i++)
-                if (animations.Items[i].name == animationName) return animations.Items[i];
-            return null;
-        }
-
-        /// <summary>The stand-in is lenient: an animation it was not told about is made with the default duration.</summary>
-        internal Animation FindOrAddAnimation(string animationName) =>
-            FindAnimation(animationName) ?? AddAnimation(animationName, defaultAnimationDuration);
+        public int FindSlotIndex(string slotName) => Slots.FindIndex(slot => slot.name == slotName);
     }
 
     public class SlotData
@@ -76,27 +36,22 @@ namespace Spine
 
         public int Index { get; }
         public string Name => name;
-        public float R { get; set; } = 1f;
-        public float G { get; set; } = 1f;
-        public float B { get; set; } = 1f;
-        public float A { get; set; } = 1f;
+        public float R { get; } = 1f;
+        public float G { get; } = 1f;
+        public float B { get; } = 1f;
+        public float A { get; } = 1f;
     }
 
     public class Animation
     {
         public string name;
 
-        public Animation(string name, float duration)
+        public Animation(string name)
         {
-            this.name = name ?? throw new ArgumentNullException(nameof(name));
-            Duration = duration;
+            this.name = name;
         }
 
         public string Name => name;
-        /// <summary>Seconds one play of the clip takes.</summary>
-        public float Duration { get; set; }
-
-        public override string ToString() => name;
     }
 
     /// <summary>
@@ -106,26 +61,21 @@ namespace Spine
     /// </summary>
     public class Skin
     {
-        private readonly Func<object> pageRendererObject;
-        private readonly Dictionary<(int, string), Attachment> attachments = new Dictionary<(int, string), Attachment>();
+        private readonly object pageRendererObject;
         private readonly List<(int slotIndex, Attachment attachment)> ordered = new List<(int, Attachment)>();
 
-        internal Skin(string name, Func<object> pageRendererObject)
+        internal Skin(object pageRendererObject)
         {
-            Name = name;
             this.pageRendererObject = pageRendererObject;
         }
 
-        public string Name { get; }
-
         public Attachment GetAttachment(int slotIndex, string name)
         {
-            if (slotIndex < 0 || name == null) return null;
-            if (!attachments.TryGetValue((slotIndex, name), out Attachment attachment))
+            Attachment attachment = ordered.Find(a => a.slotIndex == slotIndex && a.attachment.Name == name).attachment;
+            if (attachment == null)
             {
-                var page = new AtlasPage { rendererObject = pageRendererObject?.Invoke() };
-                attachment = new RegionAttachment(name) { RendererObject = new AtlasRegion { name = name, page = page } };
-                attachments[(slotIndex, name)] = attachment;
+                var page = new AtlasPage { rendererObject = pageRendererObject };
+                attachment = new RegionAttachment { Name = name, RendererObject = new AtlasRegion { page = page } };
                 ordered.Add((slotIndex, attachment));
             }
             return attachment;
@@ -140,35 +90,23 @@ namespace Spine
 
     public abstract class Attachment
     {
-        protected Attachment(string name)
-        {
-            Name = name ?? throw new ArgumentNullException(nameof(name));
-        }
-
-        public string Name { get; }
-
-        public override string ToString() => Name;
+        public string Name { get; internal set; }
     }
 
     public class RegionAttachment : Attachment
     {
-        public RegionAttachment(string name) : base(name) { }
-
         /// <summary>The AtlasRegion the attachment is drawn from.</summary>
         public object RendererObject { get; set; }
     }
 
     public class MeshAttachment : Attachment
     {
-        public MeshAttachment(string name) : base(name) { }
-
         /// <summary>The AtlasRegion the attachment is drawn from.</summary>
         public object RendererObject { get; set; }
     }
 
     public class AtlasRegion
     {
-        public string name;
         public AtlasPage page;
     }
 

@@ -9,18 +9,12 @@ namespace UniRx
     public static class ObservableExtensions
     {
         public static IDisposable Subscribe<T>(this IObservable<T> source) =>
-            source.Subscribe(new Subscriber<T>(null, null, null));
+            source.Subscribe(new Subscriber<T>(null, null));
 
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) =>
-            source.Subscribe(new Subscriber<T>(onNext, null, null));
+            source.Subscribe(new Subscriber<T>(onNext, null));
 
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) =>
-            source.Subscribe(new Subscriber<T>(onNext, onError, null));
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) =>
-            source.Subscribe(new Subscriber<T>(onNext, null, onCompleted));
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted) =>
-            source.Subscribe(new Subscriber<T>(onNext, onError, onCompleted));
+            source.Subscribe(new Subscriber<T>(onNext, onError));
     }
 }

@@ -1,89 +1,27 @@
-// Stand-in for UniRx (UniRx 5 shape, operators handed to System.Reactive): the schedulers and the
-// frame loop hook-up. Scheduler.MainThread is a frame-driven scheduler: its clock is simulated and
-// moves only in EngineHost.AfterLateUpdate, by that frame's Time.deltaTime (MainThreadIgnoreTimeScale:
-// Time.unscaledDeltaTime); work that has come due runs then, in due-time order. Frame operators (EveryUpdate, TimerFrame, DelayFrame, ...) count the
-// same AfterLateUpdate calls. No thread, timer or wall clock is used. Exceptions escaping scheduled
-// work go to EngineHost.ReportException. The module registers a reset with EngineHost.ResetHooks.
+// Stand-in for UniRx (UniRx 5 shape, operators handed to System.Reactive): the frame-driven
+// scheduler and the frame loop hook-up. FrameScheduler (UniRx's Scheduler.MainThread) runs the
+// time-based operators: its clock is simulated and moves only in EngineHost.AfterLateUpdate, by
+// that frame's Time.deltaTime; work that has come due runs then, in due-time order. Frame
+// operators (EveryUpdate, TimerFrame, DelayFrame, ...) count the same AfterLateUpdate calls
+// (FrameTicker). No thread, timer or wall clock is used. Exceptions escaping scheduled work go to
+// EngineHost.ReportException. The module registers a reset with EngineHost.ResetHooks.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using RxScheduler = System.Reactive.Concurrency.IScheduler;
 using RxPeriodic = System.Reactive.Concurrency.ISchedulerPeriodic;
-using RxImmediate = System.Reactive.Concurrency.ImmediateScheduler;
-using RxCurrentThread = System.Reactive.Concurrency.CurrentThreadScheduler;
 
 namespace UniRx
 {
-    /// <summary>UniRx's scheduler interface.</summary>
-    public interface IScheduler
-    {
-        DateTimeOffset Now { get; }
-        IDisposable Schedule(Action action);
-        IDisposable Schedule(TimeSpan dueTime, Action action);
-    }
-
-    public static class Scheduler
-    {
-        /// <summary>The frame-driven scheduler (simulated clock advanced once per engine Step).</summary>
-        public static IScheduler MainThread => FrameScheduler.Instance;
-
-        /// <summary>Like MainThread, but its clock moves by Time.unscaledDeltaTime.</summary>
-        public static IScheduler MainThreadIgnoreTimeScale => FrameScheduler.IgnoreTimeScale;
-
-        /// <summary>Runs work at once (waiting for a due time is not possible and throws).</summary>
-        public static readonly IScheduler Immediate = new RxBackedScheduler(RxImmediate.Instance);
-
-        /// <summary>Runs work on the calling thread after the current work item (trampoline).</summary>
-        public static readonly IScheduler CurrentThread = new RxBackedScheduler(RxCurrentThread.Instance);
-
-        public static class DefaultSchedulers
-        {
-            public static IScheduler ConstantTimeOperations { get; set; } = Immediate;
-            public static IScheduler TimeBasedOperations { get; set; } = MainThread;
-            public static IScheduler Iteration { get; set; } = CurrentThread;
-
-            public static void SetDefaultForUnity()
-            {
-                ConstantTimeOperations = Immediate;
-                TimeBasedOperations = MainThread;
-                Iteration = CurrentThread;
-            }
-        }
-
-        internal static RxScheduler ToRx(this IScheduler scheduler) => scheduler switch
-        {
-            null => throw new ArgumentNullException(nameof(scheduler)),
-            IRxBacked backed => backed.Rx,
-            _ => throw new NotSupportedException("Only the stand-in's own schedulers are supported."),
-        };
-    }
-
-    internal interface IRxBacked
-    {
-        RxScheduler Rx { get; }
-    }
-
-    internal sealed class RxBackedScheduler : IScheduler, IRxBacked
-    {
-        public RxBackedScheduler(RxScheduler rx) { Rx = rx; }
-        public RxScheduler Rx { get; }
-        public DateTimeOffset Now => Rx.Now;
-        public IDisposable Schedule(Action action) => System.Reactive.Concurrency.Scheduler.Schedule(Rx, action);
-        public IDisposable Schedule(TimeSpan dueTime, Action action) => System.Reactive.Concurrency.Scheduler.Schedule(Rx, dueTime, action);
-    }
-
-    /// <summary>The simulated-time scheduler behind Scheduler.MainThread (and MainThreadIgnoreTimeScale).</summary>
-    internal sealed class FrameScheduler : RxScheduler, RxPeriodic, IServiceProvider, IScheduler, IRxBacked
+    /// <summary>The simulated-time scheduler of the time-based operators.</summary>
+    internal sealed class FrameScheduler : RxScheduler, RxPeriodic, IServiceProvider
     {
         public static readonly FrameScheduler Instance = new FrameScheduler();
-        public static readonly FrameScheduler IgnoreTimeScale = new FrameScheduler();
         static readonly DateTimeOffset Epoch = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
 
         readonly WorkQueue queue = new WorkQueue();
         double seconds;
-
-        public RxScheduler Rx => this;
 
         public DateTimeOffset Now => Epoch.AddTicks(NowTicks);
 
@@ -116,11 +54,6 @@ namespace UniRx
         public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<RxScheduler, TState, IDisposable> action) =>
             At((dueTime - Epoch).Ticks, () => action(this, state));
 
-        public IDisposable Schedule(Action action) => At(NowTicks, () => { action(); return null; });
-
-        public IDisposable Schedule(TimeSpan dueTime, Action action) =>
-            At(NowTicks + Ticks(dueTime), () => { action(); return null; });
-
         /// <summary>Periodic work: due every period from now (at most once per frame; missed
         /// periods are skipped). It keeps running when one run throws (the error is reported).</summary>
         public IDisposable SchedulePeriodic<TState>(TState state, TimeSpan period, Func<TState, TState> action) =>
@@ -138,10 +71,10 @@ namespace UniRx
         /// <summary>Runs the action on the n-th tick from now (n >= 1; tick 1 is the end of the
         /// current frame, or of the next Step when called outside a Step).</summary>
         internal static IDisposable Schedule(int ticksFromNow, Action action) =>
-            queue.Enqueue(tick + Math.Max(1, ticksFromNow), () => { action(); return null; });
+            queue.Enqueue(tick + ticksFromNow, () => { action(); return null; });
 
         internal static IDisposable SchedulePeriodic(int firstTicksFromNow, int periodTicks, Action action) =>
-            queue.EnqueuePeriodic(tick + Math.Max(1, firstTicksFromNow), Math.Max(1, periodTicks), () => tick, action);
+            queue.EnqueuePeriodic(tick + firstTicksFromNow, periodTicks, () => tick, action);
 
         internal static void Tick()
         {
@@ -164,8 +97,8 @@ namespace UniRx
 
         public Work Enqueue(long due, Func<IDisposable> run)
         {
-            var w = new Work(due, ++seq, run);
-            queue.Enqueue(w, (due, w.Seq));
+            var w = new Work(run);
+            queue.Enqueue(w, (due, ++seq));
             return w;
         }
 
@@ -179,7 +112,7 @@ namespace UniRx
             {
                 if (handle.IsDisposed) return null;
                 try { tick(); }
-                catch (Exception e) { UniRxHost.Report(e); }
+                catch (Exception e) { EngineHost.ReportException(e); }
                 if (handle.IsDisposed) return null;
                 var n = now();
                 if (period <= 0) due = n;
@@ -200,7 +133,7 @@ namespace UniRx
                 queue.Dequeue();
                 if (w.Cancelled) continue;
                 try { w.Execute(); }
-                catch (Exception e) { UniRxHost.Report(e); }
+                catch (Exception e) { EngineHost.ReportException(e); }
             }
         }
 
@@ -211,15 +144,11 @@ namespace UniRx
             readonly Func<IDisposable> run;
             IDisposable result;
 
-            public Work(long due, long seq, Func<IDisposable> run)
+            public Work(Func<IDisposable> run)
             {
-                Due = due;
-                Seq = seq;
                 this.run = run;
             }
 
-            public long Due { get; }
-            public long Seq { get; }
             public bool Cancelled { get; private set; }
 
             public void Execute()
@@ -255,25 +184,19 @@ namespace UniRx
         {
             FrameTicker.Tick();
             FrameScheduler.Instance.Advance(Time.deltaTime);
-            FrameScheduler.IgnoreTimeScale.Advance(Time.unscaledDeltaTime);
         }
 
         static void OnReset()
         {
             FrameTicker.Reset();
             FrameScheduler.Instance.Reset();
-            FrameScheduler.IgnoreTimeScale.Reset();
             ObservableWWW.ClearHandlers();
-            Scheduler.DefaultSchedulers.SetDefaultForUnity();
         }
-
-        /// <summary>An exception that escaped a subscriber or scheduled work.</summary>
-        internal static void Report(Exception e) => EngineHost.ReportException(e);
 
         internal static void Guard(Action action)
         {
             try { action(); }
-            catch (Exception e) { Report(e); }
+            catch (Exception e) { EngineHost.ReportException(e); }
         }
     }
 }

@@ -1,128 +1,26 @@
-// Stand-in for UniRx (UniRx 5 shape, operators handed to System.Reactive): ISubject<T>, Subject<T>,
-// BehaviorSubject<T>, ReplaySubject<T>, and the internal observer helpers used by the stand-in.
+// Stand-in for UniRx (UniRx 5 shape, operators handed to System.Reactive): Subject<T>, and the
+// internal observer helpers used by the stand-in.
 using System;
 using System.Runtime.ExceptionServices;
-using RxSubjects = System.Reactive.Subjects;
+using UnityEngine;
 
 namespace UniRx
 {
-    public interface ISubject<TSource, TResult> : IObserver<TSource>, IObservable<TResult> { }
-
-    public interface ISubject<T> : ISubject<T, T>, IObserver<T>, IObservable<T> { }
-
-    /// <summary>A hot stream: what is sent with OnNext goes to the current subscribers. After
-    /// OnCompleted/OnError, late subscribers get that end at once.</summary>
-    public sealed class Subject<T> : ISubject<T>, IDisposable
+    /// <summary>A hot stream: what is sent with OnNext goes to the current subscribers.</summary>
+    public sealed class Subject<T> : IObservable<T>
     {
         readonly ObserverList<T> observers = new ObserverList<T>();
-        bool stopped;
-        Exception error;
-        bool disposed;
 
-        public bool HasObservers => observers.Count > 0;
+        public void OnNext(T value) => observers.OnNext(value);
 
-        public void OnNext(T value)
-        {
-            ThrowIfDisposed();
-            if (!stopped) observers.OnNext(value);
-        }
-
-        public void OnError(Exception error)
-        {
-            if (error == null) throw new ArgumentNullException(nameof(error));
-            ThrowIfDisposed();
-            if (stopped) return;
-            stopped = true;
-            this.error = error;
-            observers.OnError(error);
-        }
-
-        public void OnCompleted()
-        {
-            ThrowIfDisposed();
-            if (stopped) return;
-            stopped = true;
-            observers.OnCompleted();
-        }
-
-        public IDisposable Subscribe(IObserver<T> observer)
-        {
-            if (observer == null) throw new ArgumentNullException(nameof(observer));
-            ThrowIfDisposed();
-            if (stopped)
-            {
-                // Reported, not thrown (see ReactiveProperty.Subscribe).
-                if (error != null) UniRxHost.Guard(() => observer.OnError(error));
-                else UniRxHost.Guard(observer.OnCompleted);
-                return Disposable.Empty;
-            }
-            return observers.Add(observer);
-        }
-
-        public void Dispose()
-        {
-            disposed = true;
-            observers.Clear();
-        }
-
-        void ThrowIfDisposed()
-        {
-            if (disposed) throw new ObjectDisposedException(nameof(Subject<T>));
-        }
-    }
-
-    internal static class Subject
-    {
-        /// <summary>Completes and drops a lazily made subject (used by the reactive collections' Dispose).</summary>
-        internal static void Complete<T>(ref Subject<T> field)
-        {
-            var subject = field;
-            field = null;
-            if (subject == null) return;
-            subject.OnCompleted();
-            subject.Dispose();
-        }
-    }
-
-    /// <summary>A subject that keeps its latest value and sends it to each new subscriber.</summary>
-    public sealed class BehaviorSubject<T> : ISubject<T>, IDisposable
-    {
-        readonly RxSubjects.BehaviorSubject<T> inner;
-
-        public BehaviorSubject(T defaultValue) { inner = new RxSubjects.BehaviorSubject<T>(defaultValue); }
-
-        public T Value => inner.Value;
-        public bool HasObservers => inner.HasObservers;
-        public void OnNext(T value) => inner.OnNext(value);
-        public void OnError(Exception error) => inner.OnError(error);
-        public void OnCompleted() => inner.OnCompleted();
-        public IDisposable Subscribe(IObserver<T> observer) => inner.Subscribe(observer);
-        public void Dispose() => inner.Dispose();
-    }
-
-    /// <summary>A subject that replays what it got (all of it, or the last bufferSize values).</summary>
-    public sealed class ReplaySubject<T> : ISubject<T>, IDisposable
-    {
-        readonly RxSubjects.ReplaySubject<T> inner;
-
-        public ReplaySubject() { inner = new RxSubjects.ReplaySubject<T>(); }
-        public ReplaySubject(int bufferSize) { inner = new RxSubjects.ReplaySubject<T>(bufferSize); }
-
-        public bool HasObservers => inner.HasObservers;
-        public void OnNext(T value) => inner.OnNext(value);
-        public void OnError(Exception error) => inner.OnError(error);
-        public void OnCompleted() => inner.OnCompleted();
-        public IDisposable Subscribe(IObserver<T> observer) => inner.Subscribe(observer);
-        public void Dispose() => inner.Dispose();
+        public IDisposable Subscribe(IObserver<T> observer) => observers.Add(observer);
     }
 
     /// <summary>The observers of a hot source. A snapshot is notified; observers removed meanwhile
-    /// are skipped. OnError/OnCompleted empty the list.</summary>
+    /// are skipped. OnError empties the list.</summary>
     internal sealed class ObserverList<T>
     {
         Entry[] entries = Array.Empty<Entry>();
-
-        public int Count => entries.Length;
 
         public IDisposable Add(IObserver<T> observer)
         {
@@ -152,23 +50,10 @@ namespace UniRx
 
         public void OnError(Exception error)
         {
-            foreach (var e in TakeAll())
-                if (!e.Removed) e.Observer.OnError(error);
-        }
-
-        public void OnCompleted()
-        {
-            foreach (var e in TakeAll())
-                if (!e.Removed) e.Observer.OnCompleted();
-        }
-
-        public void Clear() => entries = Array.Empty<Entry>();
-
-        Entry[] TakeAll()
-        {
             var all = entries;
             entries = Array.Empty<Entry>();
-            return all;
+            foreach (var e in all)
+                if (!e.Removed) e.Observer.OnError(error);
         }
 
         sealed class Entry : IDisposable
@@ -218,14 +103,12 @@ namespace UniRx
     {
         readonly Action<T> onNext;
         readonly Action<Exception> onError;
-        readonly Action onCompleted;
         bool stopped;
 
-        public Subscriber(Action<T> onNext, Action<Exception> onError, Action onCompleted)
+        public Subscriber(Action<T> onNext, Action<Exception> onError)
         {
             this.onNext = onNext;
             this.onError = onError;
-            this.onCompleted = onCompleted;
         }
 
         public void OnNext(T value)
@@ -237,7 +120,7 @@ namespace UniRx
             }
             catch (Exception e)
             {
-                UniRxHost.Report(e);
+                EngineHost.ReportException(e);
             }
         }
 
@@ -249,11 +132,6 @@ namespace UniRx
             onError(error);
         }
 
-        public void OnCompleted()
-        {
-            if (stopped) return;
-            stopped = true;
-            onCompleted?.Invoke();
-        }
+        public void OnCompleted() => stopped = true;
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for UniRx (UniRx 5 shape, operators handed to System.Reactive): the uGUI helpers
 // (UnityUIComponentExtensions: SubscribeToText / SubscribeToInteractable, OnClickAsObservable,
-// OnValueChangedAsObservable, OnEndEditAsObservable) and UnityEventExtensions.AsObservable, which
-// listen through the engine stand-in's UnityEvent AddListener / RemoveListener.
+// OnValueChangedAsObservable) and UnityEventExtensions.AsObservable, which listen through the
+// engine stand-in's UnityEvent AddListener / RemoveListener.
 using System;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -35,9 +35,6 @@ namespace UniRx
         public static IDisposable SubscribeToText<T>(this IObservable<T> source, Text text) =>
             source.Subscribe(x => text.text = x == null ? string.Empty : x.ToString());
 
-        public static IDisposable SubscribeToText<T>(this IObservable<T> source, Text text, Func<T, string> selector) =>
-            source.Subscribe(x => text.text = selector(x));
-
         public static IDisposable SubscribeToInteractable(this IObservable<bool> source, Selectable selectable) =>
             source.Subscribe(x => selectable.interactable = x);
 
@@ -50,24 +47,5 @@ namespace UniRx
                 o.OnNext(toggle.isOn);
                 return toggle.onValueChanged.AsObservable().Subscribe(o);
             });
-
-        /// <summary>The current value at once, then each change.</summary>
-        public static IObservable<float> OnValueChangedAsObservable(this Slider slider) =>
-            Observable.Create<float>(o =>
-            {
-                o.OnNext(slider.value);
-                return slider.onValueChanged.AsObservable().Subscribe(o);
-            });
-
-        /// <summary>The current text at once, then each change.</summary>
-        public static IObservable<string> OnValueChangedAsObservable(this InputField inputField) =>
-            Observable.Create<string>(o =>
-            {
-                o.OnNext(inputField.text);
-                return inputField.onValueChanged.AsObservable().Subscribe(o);
-            });
-
-        public static IObservable<string> OnEndEditAsObservable(this InputField inputField) =>
-            inputField.onEndEdit.AsObservable();
     }
 }

@@ -2,7 +2,6 @@
 // metadata and purchases. Like Unity's fake store, each product's metadata is "Fake title for <id>" at
 // "$0.01". Initialization and purchases answer at the end of a frame (the next Step). A purchase is
 // unpaid (OnPurchaseFailed, PaymentDeclined) unless a test has called UnityPurchasing.ApproveNextPurchase().
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -10,7 +9,7 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
     public enum PurchaseFailureReason { PaymentDeclined }
 
     public interface IPurchasingModule { }
@@ -23,13 +22,13 @@ namespace UnityEngine.Purchasing
 
     public class ConfigurationBuilder
     {
-        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+        internal readonly List<string> ids = new List<string>();
 
-        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
+        public static ConfigurationBuilder Instance(IPurchasingModule module) => new ConfigurationBuilder();
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition { id = id, type = type });
+            ids.Add(id);
             return this;
         }
     }
@@ -50,7 +49,6 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; internal set; }
-        public ProductType type { get; internal set; }
     }
 
     public class ProductMetadata
@@ -80,7 +78,6 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        static readonly List<Action> answers = new List<Action>();
         static int approved;
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
@@ -89,14 +86,14 @@ namespace UnityEngine.Purchasing
             {
                 products = new ProductCollection
                 {
-                    all = builder.products.Select(d => new Product
+                    all = builder.ids.Select(id => new Product
                     {
-                        definition = d,
-                        metadata = new ProductMetadata { localizedTitle = "Fake title for " + d.id, localizedPriceString = "$0.01" },
+                        definition = new ProductDefinition { id = id },
+                        metadata = new ProductMetadata { localizedTitle = "Fake title for " + id, localizedPriceString = "$0.01" },
                     }).ToArray(),
                 },
             };
-            answers.Add(() => listener.OnInitialized(store, store));
+            UniRx.FrameTicker.Schedule(1, () => listener.OnInitialized(store, store));
         }
 
         /// <summary>Host hook for tests: the next purchase the store answers is paid.</summary>
@@ -111,7 +108,7 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                answers.Add(() =>
+                UniRx.FrameTicker.Schedule(1, () =>
                 {
                     if (approved == 0)
                     {
@@ -127,26 +124,11 @@ namespace UnityEngine.Purchasing
             }
         }
 
-        static void Answer()
-        {
-            var due = answers.ToArray();
-            answers.Clear();
-            foreach (var answer in due)
-            {
-                try { answer(); } catch (Exception e) { EngineHost.ReportException(e); }
-            }
-        }
-
 #pragma warning disable CA2255
         [ModuleInitializer]
-        internal static void RegisterHooks()
+        internal static void RegisterReset()
         {
-            EngineHost.AfterLateUpdate += Answer;
-            EngineHost.ResetHooks += () =>
-            {
-                answers.Clear();
-                approved = 0;
-            };
+            EngineHost.ResetHooks += () => approved = 0;
         }
 #pragma warning restore CA2255
     }

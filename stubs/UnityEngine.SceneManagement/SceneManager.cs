@@ -10,11 +10,7 @@ namespace UnityEngine.SceneManagement
     {
         internal readonly int handleValue;
         internal Scene(int handle) { handleValue = handle; }
-        public int handle => handleValue;
         public string name => SceneManager.NameOf(handleValue);
-        public int buildIndex => SceneManager.BuildIndexOf(handleValue);
-        public bool isLoaded => handleValue != 0 && handleValue == SceneManager.activeHandle || handleValue == SceneManager.DontDestroyHandle;
-        public bool IsValid() => handleValue != 0;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -23,14 +19,7 @@ namespace UnityEngine.SceneManagement
                 if (!go.destroyed && go.transform.parent == null && !go.prefabFlag && go.sceneHandle == handleValue) list.Add(go);
             return list.ToArray();
         }
-
-        public static bool operator ==(Scene a, Scene b) => a.handleValue == b.handleValue;
-        public static bool operator !=(Scene a, Scene b) => a.handleValue != b.handleValue;
-        public override bool Equals(object o) => o is Scene s && s.handleValue == handleValue;
-        public override int GetHashCode() => handleValue;
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
@@ -38,12 +27,9 @@ namespace UnityEngine.SceneManagement
         internal static int activeHandle = 1;
         static int nextHandle = 2;
         static string activeName = "";
-        static int activeIndex = -1;
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static int pendingIndex = -1;
         static bool loading;
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         internal static void Register(string name, Action build)
         {
@@ -51,12 +37,8 @@ namespace UnityEngine.SceneManagement
             if (i >= 0) scenes[i] = (name, build); else scenes.Add((name, build));
         }
 
-        internal static Scene SceneFor(int handle) => new Scene(handle);
-        internal static string NameOf(int handle) =>
-            handle == activeHandle ? activeName : handle == DontDestroyHandle ? "DontDestroyOnLoad" : null;
-        internal static int BuildIndexOf(int handle) => handle == activeHandle ? activeIndex : -1;
+        internal static string NameOf(int handle) => handle == activeHandle ? activeName : null;
 
-        public static int sceneCountInBuildSettings => scenes.Count;
         public static Scene GetActiveScene() => new Scene(activeHandle);
 
         public static void LoadScene(string sceneName)
@@ -97,10 +79,7 @@ namespace UnityEngine.SceneManagement
                         EngineHost.DestroyNow(go);
                 activeHandle = nextHandle++;
                 activeName = scenes[index].name;
-                activeIndex = index;
                 EngineHost.RunDeferred(scenes[index].build);
-                try { sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single); }
-                catch (Exception e) { EngineHost.ReportException(e); }
             }
         }
 
@@ -112,8 +91,6 @@ namespace UnityEngine.SceneManagement
             activeHandle = 1;
             nextHandle = 2;
             activeName = "";
-            activeIndex = -1;
-            sceneLoaded = null;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): assets as plain data (TextAsset, ScriptableObject,
-// Texture, Sprite, Material, Shader, AudioClip) and Resources (text tables from the program's
-// Resources folder; prefabs registered by the host).
+// Texture, Material, AudioClip) and Resources (text tables from the program's Resources folder;
+// prefabs registered by the host).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,12 +9,8 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        readonly string content;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { content = text ?? ""; }
-        public string text => content;
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(content);
-        public override string ToString() => content;
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; }
     }
 
     public class ScriptableObject : Object
@@ -30,104 +26,57 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; } = 256;
-        public virtual int height { get; set; } = 256;
     }
 
     public class Texture2D : Texture
     {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public void Apply() { }
+        public Texture2D(int width, int height) { }
     }
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public static RenderTexture active { get; set; }
-        public bool Create() => true;
-        public void Release() { }
+        public RenderTexture(int width, int height, int depth) { }
     }
 
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; set; }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-
+    // Keeps the textures and colors set on it.
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
-            foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
             foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
-            foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
+            foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
         }
 
-        public Shader shader { get; set; }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => textures.TryGetValue("_MainTex", out var t) ? t : null; set => SetTexture("_MainTex", value); }
         public void SetColor(string propertyName, Color value) => colors[propertyName] = value;
-        public Color GetColor(string propertyName) => colors.TryGetValue(propertyName, out var c) ? c : Color.white;
         public void SetTexture(string propertyName, Texture value) => textures[propertyName] = value;
-        public Texture GetTexture(string propertyName) => textures.TryGetValue(propertyName, out var t) ? t : null;
-        public void SetFloat(string propertyName, float value) => floats[propertyName] = value;
-        public float GetFloat(string propertyName) => floats.TryGetValue(propertyName, out var f) ? f : 0f;
-        public bool HasProperty(string propertyName) =>
-            colors.ContainsKey(propertyName) || textures.ContainsKey(propertyName) || floats.ContainsKey(propertyName);
     }
 
     public class AudioClip : Object
     {
-        public float length { get; set; } = 1f;
     }
 
     public static class Resources
     {
-        // TextAsset: Resources/<path>.tsv|.txt|.json next to the program; GameObject: the prefab that the
+        // TextAsset: Resources/<path>.tsv next to the program, or null; GameObject: the prefab that the
         // host registered, else a blank placeholder prefab named after the path (missing art).
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
-
-        public static Object Load(string path, Type type)
+        public static T Load<T>(string path) where T : Object
         {
-            if (type == typeof(GameObject) || type == typeof(Object))
+            if (typeof(T) == typeof(TextAsset))
             {
-                if (!EngineHost.prefabs.TryGetValue(path, out var prefab) || prefab == null)
-                    EngineHost.prefabs[path] = prefab = EngineHost.NewPrefab(Path.GetFileName(path));
-                return prefab;
+                var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".tsv");
+                return File.Exists(file) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } as T : null;
             }
-            if (type == typeof(TextAsset))
-            {
-                foreach (var ext in new[] { ".tsv", ".txt", ".json" })
-                {
-                    var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-                    if (File.Exists(file)) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
-                }
-                return null;
-            }
-            if (type == typeof(Sprite) || type == typeof(Texture) || type == typeof(Texture2D)
-                || type == typeof(Material) || type == typeof(AudioClip))
-            {
-                var o = (Object)Activator.CreateInstance(type);
-                o.name = Path.GetFileName(path);
-                return o;
-            }
-            return null;
+            if (!EngineHost.prefabs.TryGetValue(path, out var prefab) || prefab == null)
+                EngineHost.prefabs[path] = prefab = EngineHost.NewPrefab(Path.GetFileName(path));
+            return prefab as T;
         }
 
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+        public static void UnloadUnusedAssets() { }
     }
 }

@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -36,7 +37,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> needStart = new List<MonoBehaviour>();
         static MonoBehaviour[] sorted = new MonoBehaviour[0], withUpdate = sorted, withLateUpdate = sorted;
         static bool sortedDirty;
-        internal static readonly List<Object> destroyQueue = new List<Object>();
+        internal static readonly List<GameObject> destroyQueue = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static readonly List<MonoBehaviour> deferredList = new List<MonoBehaviour>();
@@ -92,7 +93,7 @@ namespace UnityEngine
                 {
                     if (mb.started || mb.destroyed || !mb.enabled || !mb.gameObject.liveActive) continue;
                     mb.started = true;
-                    if (Call(mb, Msg.Start) is IEnumerator e) mb.StartCoroutine(e);
+                    Call(mb, Msg.Start);
                 }
             }
         }
@@ -127,18 +128,18 @@ namespace UnityEngine
 
         // ---- lifecycle ----
         internal enum Msg { Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause, OnApplicationFocus }
-        static readonly Dictionary<Type, Func<MonoBehaviour, bool, object>[]> messageCache = new Dictionary<Type, Func<MonoBehaviour, bool, object>[]>();
+        static readonly Dictionary<Type, Action<MonoBehaviour, bool>[]> messageCache = new Dictionary<Type, Action<MonoBehaviour, bool>[]>();
 
         // The lifecycle methods that a behaviour type declares (itself or a base class, any access),
         // compiled to delegates once per type.
-        static Func<MonoBehaviour, bool, object>[] Messages(MonoBehaviour mb)
+        static Action<MonoBehaviour, bool>[] Messages(MonoBehaviour mb)
         {
             if (mb.messages != null) return mb.messages;
             var type = mb.GetType();
             if (!messageCache.TryGetValue(type, out var calls))
             {
                 var names = Enum.GetNames(typeof(Msg));
-                calls = new Func<MonoBehaviour, bool, object>[names.Length];
+                calls = new Action<MonoBehaviour, bool>[names.Length];
                 for (int i = 0; i < names.Length; i++)
                 {
                     var args = i >= (int)Msg.OnApplicationPause ? new[] { typeof(bool) } : Type.EmptyTypes;
@@ -146,26 +147,20 @@ namespace UnityEngine
                     for (var t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                         m = t.GetMethod(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args, null);
                     if (m == null) continue;
-                    var self = System.Linq.Expressions.Expression.Parameter(typeof(MonoBehaviour));
-                    var flag = System.Linq.Expressions.Expression.Parameter(typeof(bool));
-                    System.Linq.Expressions.Expression call = System.Linq.Expressions.Expression.Call(
-                        System.Linq.Expressions.Expression.Convert(self, m.DeclaringType), m, args.Length == 1 ? new[] { flag } : new System.Linq.Expressions.Expression[0]);
-                    call = m.ReturnType == typeof(void)
-                        ? System.Linq.Expressions.Expression.Block(call, System.Linq.Expressions.Expression.Constant(null))
-                        : System.Linq.Expressions.Expression.Convert(call, typeof(object));
-                    calls[i] = System.Linq.Expressions.Expression.Lambda<Func<MonoBehaviour, bool, object>>(call, self, flag).Compile();
+                    var self = Expression.Parameter(typeof(MonoBehaviour));
+                    var flag = Expression.Parameter(typeof(bool));
+                    var call = Expression.Call(Expression.Convert(self, m.DeclaringType), m, args.Length == 1 ? new[] { flag } : new Expression[0]);
+                    calls[i] = Expression.Lambda<Action<MonoBehaviour, bool>>(call, self, flag).Compile();
                 }
                 messageCache[type] = calls;
             }
             return mb.messages = calls;
         }
 
-        static object Call(MonoBehaviour mb, Msg msg, bool arg = false)
+        static void Call(MonoBehaviour mb, Msg msg, bool arg = false)
         {
-            var f = Messages(mb)[(int)msg];
-            if (f == null) return null;
-            try { return f(mb, arg); }
-            catch (Exception e) { ReportException(e); return null; }
+            try { Messages(mb)[(int)msg]?.Invoke(mb, arg); }
+            catch (Exception e) { ReportException(e); }
         }
 
         static readonly Dictionary<Type, int> orderCache = new Dictionary<Type, int>();
@@ -255,41 +250,19 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyNow(Object obj)
+        internal static void DestroyNow(GameObject go)
         {
-            if (Object.IsNull(obj)) return;
-            switch (obj)
-            {
-                case GameObject go:
-                    if (go.dying) return;
-                    go.dying = true;
-                    Refresh(go);  // OnDisable for the subtree
-                    DestroyTree(go);
-                    go.transform.parentT?.children.Remove(go.transform);
-                    break;
-                case Transform t:
-                    DestroyNow(t.gameObject);
-                    break;
-                case Component c:
-                    if (c is MonoBehaviour mb)
-                    {
-                        Deactivate(mb);
-                        if (mb.awoken) Call(mb, Msg.OnDestroy);
-                    }
-                    c.destroyed = true;
-                    c.go.components.Remove(c);
-                    sortedDirty = true;
-                    break;
-                default:
-                    obj.destroyed = true;
-                    break;
-            }
+            if (go.destroyed || go.dying) return;
+            go.dying = true;
+            Refresh(go);  // OnDisable for the subtree
+            DestroyTree(go);
+            go.transform.parentT?.children.Remove(go.transform);
         }
 
         static void DestroyTree(GameObject go)
         {
             foreach (var c in go.components.ToArray())
-                if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Call(mb, Msg.OnDestroy);
+                if (c is MonoBehaviour mb && mb.awoken) Call(mb, Msg.OnDestroy);
             foreach (var child in go.transform.children.ToArray()) { child.gameObject.dying = true; DestroyTree(child.gameObject); }
             foreach (var c in go.components) c.destroyed = true;
             go.destroyed = true;
@@ -336,7 +309,7 @@ namespace UnityEngine
 
         public static GameObject NewPrefab(string name)
         {
-            var go = new GameObject(name, false, true);
+            var go = new GameObject(name, true);
             go.prefabFlag = true;
             go.building = 0;
             go.liveActive = false;
@@ -355,7 +328,7 @@ namespace UnityEngine
             path.Add(owner);
             for (var t = owner.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
             {
-                // The engine's own fields stay as they are, except captions (a Dropdown's or InputField's Text).
+                // The engine's own fields stay as they are, except captions (a Dropdown's Text).
                 bool engine = (t.Namespace ?? "").StartsWith("UnityEngine");
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -368,10 +341,7 @@ namespace UnityEngine
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(ft.GetGenericArguments()[0]))
                         f.SetValue(owner, Activator.CreateInstance(ft));
                     else if (typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract)
-                    {
-                        var v = Blank(owner, f.Name, ft, path);
-                        if (v != null) f.SetValue(owner, v);
-                    }
+                        f.SetValue(owner, Blank(owner, f.Name, ft, path));
                 }
             }
             path.RemoveAt(path.Count - 1);
@@ -384,13 +354,13 @@ namespace UnityEngine
                 for (int i = path.Count - 1; i >= 0; i--)   // cycle guard: reuse the one being filled
                     if (type.IsInstanceOfType(path[i])) return path[i];
                 var parent = (owner as Component)?.transform;
-                var go = new GameObject(name, type == typeof(RectTransform), true);
+                var go = new GameObject(name, true);
                 if (parent != null) go.transform.SetParentRaw(parent, false);
                 object result = go;
                 if (type != typeof(GameObject))
                 {
                     var c = go.AddComponent(type);
-                    result = c is Transform ? go.transform : c;
+                    result = c;
                     FillFields(c, path);
                 }
                 go.building = 0;
@@ -424,15 +394,14 @@ namespace UnityEngine
 
         // ---- input ----
         public static void QueueKeyPress(KeyCode key) => Input.queuedKeys.Add(key);
-        public static void QueueTap(Vector2 screenPosition) => Input.queuedTaps.Add(screenPosition);
+        public static void QueueTap(Vector2 screenPosition) => Input.queuedTaps++;
         /// <summary>The app is opened through a deep link: Application.absoluteURL and deepLinkActivated.</summary>
         public static void OpenDeepLink(string url) => Application.OpenDeepLink(url);
 
         public static void Click(GameObject go)
         {
-            var data = new PointerEventData(EventSystem.current) { position = new Vector2(ScreenWidth / 2f, ScreenHeight / 2f) };
+            var data = new PointerEventData();
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
-            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
         }
 

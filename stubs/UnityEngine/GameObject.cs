@@ -19,23 +19,15 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, false, false) { }
-        public GameObject(string name, params Type[] components)
-            : this(name, Array.IndexOf(components ?? Type.EmptyTypes, typeof(RectTransform)) >= 0, false)
-        {
-            foreach (var t in components ?? Type.EmptyTypes)
-                if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
-        }
+        public GameObject(string name) : this(name, false) { }
 
-        internal GameObject(string name, bool rect, bool hold)
+        internal GameObject(string name, bool hold)
         {
             this.name = name;
             if (hold) building = 1;
             sceneHandle = SceneManager.activeHandle;
-            transform = rect ? new RectTransform() : new Transform();
+            transform = new Transform();
             transform.go = this;
             components.Add(transform);
             EngineHost.allObjects.Add(this);
@@ -66,16 +58,12 @@ namespace UnityEngine
             return p == null ? !prefabFlag : p.gameObject.ComputeLive();
         }
 
-        public Scene scene => IsPrefab ? default : SceneManager.SceneFor(transform.root.gameObject.sceneHandle);
-
         public void SetActive(bool value)
         {
             if (activeSelfFlag == value) return;
             activeSelfFlag = value;
             EngineHost.Refresh(this);
         }
-
-        public bool CompareTag(string t) => tag == t;
 
         // ---- components ----
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -85,8 +73,7 @@ namespace UnityEngine
             if (destroyed) throw new InvalidOperationException("AddComponent on a destroyed GameObject");
             if (typeof(Transform).IsAssignableFrom(componentType)) return transform;
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
+                if (GetComponent(rc.m_Type0) == null && !rc.m_Type0.IsAbstract) AddComponent(rc.m_Type0);
             var c = AttachNew(componentType);
             if (c is MonoBehaviour mb && liveActive) EngineHost.Activate(mb);
             return c;
@@ -107,14 +94,12 @@ namespace UnityEngine
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (var c in components) if (!c.destroyed && c is T t) list.Add(t);
             return list.ToArray();
         }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -122,7 +107,6 @@ namespace UnityEngine
             var all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default;
         }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
@@ -134,15 +118,6 @@ namespace UnityEngine
             if (!includeInactive && !go.ActiveInTree) return;
             foreach (var c in go.components) if (!c.destroyed && c is T t) list.Add(t);
             foreach (var child in go.transform.children.ToArray()) Collect(child.gameObject, includeInactive, list);
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
         }
 
         // ---- host hooks for other stand-ins ----
@@ -167,7 +142,7 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             foreach (var go in EngineHost.allObjects.ToArray())
-                if (!go.destroyed && !go.IsPrefab && go.activeInHierarchy && go.name == name) return go;
+                if (go.activeInHierarchy && go.name == name) return go;
             return null;
         }
     }

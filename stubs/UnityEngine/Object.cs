@@ -12,14 +12,11 @@ namespace UnityEngine
         string objectName;
         internal bool destroyed;
         internal bool destroyMarked;
-        static int nextId;
-        int instanceId = ++nextId;
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public int GetInstanceID() => instanceId;
         public override string ToString() => (name ?? "") + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? this == o : (other == null && IsNull(this));
-        public override int GetHashCode() => instanceId;
+        public override int GetHashCode() => base.GetHashCode();
 
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
@@ -30,17 +27,14 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
 
         // ---- Destroy ----
-        public static void Destroy(Object obj)
+        public static void Destroy(GameObject obj)
         {
             if (IsNull(obj) || obj.destroyMarked) return;
             obj.destroyMarked = true;
             EngineHost.destroyQueue.Add(obj);
         }
-        public static void Destroy(Object obj, float t) => Destroy(obj);
-        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -54,23 +48,13 @@ namespace UnityEngine
         {
             foreach (var go in EngineHost.allObjects.ToArray())
             {
-                if (go.destroyed || go.IsPrefab || !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 foreach (var c in go.components)
                     if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             }
             return null;
         }
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var go in EngineHost.allObjects.ToArray())
-            {
-                if (go.destroyed || go.IsPrefab || !go.activeInHierarchy) continue;
-                foreach (var c in go.components) if (!c.destroyed && c is T t) list.Add(t);
-            }
-            return list.ToArray();
-        }
 
         // ---- Instantiate ----
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, false);
@@ -79,16 +63,9 @@ namespace UnityEngine
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is GameObject go) return (T)(Object)CloneTree(go, parent, worldPositionStays, out _);
-            if (original is Component c)
-            {
-                CloneTree(c.gameObject, parent, worldPositionStays, out var map);
-                return (T)map[c];
-            }
-            var copy = original is Material m ? new Material(m) : (Object)original.MemberwiseClone();
-            copy.instanceId = ++nextId;
-            copy.destroyMarked = false;
-            copy.name = original.name + "(Clone)";
-            return (T)copy;
+            var c = original as Component;
+            CloneTree(c.gameObject, parent, worldPositionStays, out var map);
+            return (T)map[c];
         }
 
         // Clones the hierarchy with lifecycle held back, copies serialized fields (references inside the
@@ -112,17 +89,15 @@ namespace UnityEngine
         static GameObject CloneGo(GameObject src, Transform parent, Dictionary<Object, Object> map,
             List<(Component, Component)> pairs, List<GameObject> created)
         {
-            var dst = new GameObject(src.name, src.transform is RectTransform, true);
+            var dst = new GameObject(src.name, true);
             created.Add(dst);
             dst.activeSelfFlag = src.activeSelfFlag;
-            dst.layer = src.layer;
-            dst.tag = src.tag;
             map[src] = dst;
             map[src.transform] = dst.transform;
             if (parent != null) dst.transform.SetParentRaw(parent, false);
             foreach (var c in src.components)
             {
-                if (c is Transform || c.destroyed) continue;
+                if (c is Transform) continue;
                 var copy = dst.AttachNew(c.GetType());
                 map[c] = copy;
                 pairs.Add((c, copy));

@@ -12,7 +12,7 @@ public class Vungle
 {
     public static event Action<AdFinishedEventArgs> onAdFinishedEvent;
 
-    public static void init(string androidAppId, string iosAppId, string winAppId = "")
+    public static void init(string androidAppId, string iosAppId)
     {
     }
 

@@ -1,35 +1,15 @@
-// Stand-in for Zenject (dependency injection): the [Inject] / [InjectOptional] attributes, the
-// IInitializable and IFactory<T> interfaces and ZenjectException.
+// Stand-in for Zenject (dependency injection): the [Inject] attribute and the IInitializable and
+// IFactory<T> interfaces.
 using System;
 
 namespace Zenject
 {
-    /// <summary>Marks a field, property, method, constructor or parameter for injection.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method
-        | AttributeTargets.Constructor | AttributeTargets.Parameter, AllowMultiple = false)]
-    public abstract class InjectAttributeBase : Attribute
+    /// <summary>Marks a field or a method for injection.</summary>
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Method, AllowMultiple = false)]
+    public class InjectAttribute : Attribute
     {
         /// <summary>Resolve the binding made with this id (WithId) instead of the one without id.</summary>
         public object Id { get; set; }
-
-        /// <summary>When nothing is bound, leave the member as it is instead of failing.</summary>
-        public bool Optional { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method
-        | AttributeTargets.Constructor | AttributeTargets.Parameter, AllowMultiple = false)]
-    public class InjectAttribute : InjectAttributeBase
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Parameter,
-        AllowMultiple = false)]
-    public class InjectOptionalAttribute : InjectAttributeBase
-    {
-        public InjectOptionalAttribute()
-        {
-            Optional = true;
-        }
     }
 
     /// <summary>Bound singletons implementing this get Initialize() once their context is set up.</summary>
@@ -42,17 +22,5 @@ namespace Zenject
     public interface IFactory<out TValue>
     {
         TValue Create();
-    }
-
-    /// <summary>A binding or an injection that cannot be done.</summary>
-    public class ZenjectException : Exception
-    {
-        public ZenjectException(string message) : base(message)
-        {
-        }
-
-        public ZenjectException(string message, Exception inner) : base(message, inner)
-        {
-        }
     }
 }

@@ -4,29 +4,19 @@
 // in its Awake, before the other objects of the scene get theirs).
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Zenject
 {
-    public abstract class MonoInstallerBase : MonoBehaviour
+    public class MonoInstaller : MonoBehaviour
     {
         /// <summary>The container of the context running this installer (set before InstallBindings).</summary>
-        protected DiContainer Container { get; private set; }
-
-        internal void SetContainer(DiContainer container)
-        {
-            Container = container;
-        }
+        protected internal DiContainer Container { get; internal set; }
 
         public virtual void InstallBindings()
         {
         }
-    }
-
-    public class MonoInstaller : MonoInstallerBase
-    {
     }
 
     public abstract class Context : MonoBehaviour
@@ -34,63 +24,33 @@ namespace Zenject
         /// <summary>Installers to run (those on the context's own GameObject run too, after these).</summary>
         public List<MonoInstaller> Installers = new List<MonoInstaller>();
 
-        public abstract DiContainer Container { get; }
+        public DiContainer Container { get; private set; }
 
         /// <summary>Runs the installers, injects the given objects, then NonLazy bindings and Initialize().</summary>
         internal void Install(DiContainer container, IEnumerable<GameObject> injectRoots, System.Action beforeInitialize)
         {
-            var installers = (Installers ?? new List<MonoInstaller>()).Where(i => i != null)
-                .Concat(GetComponents<MonoInstaller>()).Distinct().ToList();
-            foreach (var installer in installers)
+            Container = container;
+            foreach (var installer in Installers.Concat(GetComponents<MonoInstaller>()).Distinct())
             {
-                container.Inject(installer);
-                installer.SetContainer(container);
+                installer.Container = container;
                 installer.InstallBindings();
             }
-            container.InjectBoundInstances();
-            var behaviours = injectRoots.Where(root => root != null)
-                .SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true))
-                .Where(b => !(b is Context) && !(b is MonoInstallerBase)).ToList();
-            foreach (var behaviour in behaviours)
-                container.InjectOnce(behaviour);
+            foreach (var behaviour in injectRoots.SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>(true)).ToList())
+                container.Inject(behaviour);
             container.ResolveNonLazy();
             beforeInitialize?.Invoke();
             container.InitializeAll();
-        }
-
-        /// <summary>Disposes the IDisposable singletons of the context's container.</summary>
-        protected virtual void OnDestroy()
-        {
-            Container?.DisposeAll();
-        }
-
-        [ModuleInitializer]
-        internal static void RegisterReset()
-        {
-            EngineHost.ResetHooks += () =>
-            {
-                ProjectContext.ClearInstance();
-                DiContainer.ResetStatics();
-            };
         }
     }
 
     /// <summary>
     /// The context shared by every scene. Made on first need from the prefab that
-    /// Resources.Load&lt;GameObject&gt;("ProjectContext") gives (a ProjectContext component is added when it
-    /// has none), kept with DontDestroyOnLoad; when its GameObject is destroyed the next SceneContext
-    /// makes a new one.
+    /// Resources.Load&lt;GameObject&gt;("ProjectContext") gives (it carries a ProjectContext component),
+    /// kept with DontDestroyOnLoad; when its GameObject is destroyed the next SceneContext makes a new one.
     /// </summary>
     public class ProjectContext : Context
     {
-        public const string ResourcePath = "ProjectContext";
-
         static ProjectContext instance;
-        DiContainer container;
-
-        public override DiContainer Container => container;
-
-        public static bool HasInstance => instance != null;
 
         public static ProjectContext Instance
         {
@@ -102,48 +62,15 @@ namespace Zenject
             }
         }
 
-        internal static void ClearInstance()
-        {
-            instance = null;
-        }
-
         static void Create()
         {
             // The copy is made inactive (Awake deferred) and activated once it is injected.
-            var prefab = Resources.Load<GameObject>(ResourcePath);
-            bool wasActive = prefab == null || prefab.activeSelf;
-            GameObject clone;
-            if (prefab == null)
-            {
-                clone = new GameObject();
-                clone.SetActive(false);
-            }
-            else
-            {
-                prefab.SetActive(false);
-                try
-                {
-                    clone = Object.Instantiate(prefab);
-                }
-                finally
-                {
-                    prefab.SetActive(wasActive);
-                }
-            }
-            clone.name = ResourcePath;
+            var prefab = Resources.Load<GameObject>("ProjectContext");
+            var clone = DiContainer.CloneInactive(prefab);
+            clone.name = "ProjectContext";
             DontDestroyOnLoad(clone);
             instance = clone.GetComponent<ProjectContext>();
-            if (instance == null)
-                instance = clone.AddComponent<ProjectContext>();
-            instance.container = new DiContainer { DefaultParent = clone.transform };
-            instance.Install(instance.container, new[] { clone }, () => clone.SetActive(wasActive));
-        }
-
-        protected override void OnDestroy()
-        {
-            if (ReferenceEquals(instance, this))
-                instance = null;
-            base.OnDestroy();
+            instance.Install(new DiContainer(null), new[] { clone }, () => clone.SetActive(prefab.activeSelf));
         }
     }
 
@@ -156,14 +83,9 @@ namespace Zenject
     [DefaultExecutionOrder(-9999)]
     public class SceneContext : Context
     {
-        DiContainer container;
-
-        public override DiContainer Container => container;
-
         void Awake()
         {
-            container = new DiContainer(ProjectContext.Instance.Container);
-            Install(container, SceneManager.GetActiveScene().GetRootGameObjects(), null);
+            Install(new DiContainer(ProjectContext.Instance.Container), SceneManager.GetActiveScene().GetRootGameObjects(), null);
         }
     }
 }
