@@ -8,6 +8,8 @@ public class MainDependencyInstaller : AbstractDependencyInstaller {
 	/// object.
 	/// </summary>
 	public override void InstallBindings() {
+		// The scene's own "Root": what the Main scene's services add to it ends with the scene.
+		Container.Bind<GameObject>().WithId("Root").FromInstance(gameObject);
         Container.Bind<GameInstantiator>().AsSingle();
         bindSingle<DeeplinkWatcher>();
 		bindSingle<PlayerUpgrades>();

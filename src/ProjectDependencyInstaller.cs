@@ -6,8 +6,9 @@ using TinyLife;
 
 /// <summary>
 /// The ProjectContext's installer: what lives across scene loads (the player, the settings, the
-/// tables, the time and the game server's client). The ProjectContext's own GameObject is "Root":
-/// destroying it (MainSaver.Restart) ends every subscription added to it.
+/// tables, the time and the game server's client). The ProjectContext's own GameObject is the
+/// project services' "Root" (the Main scene binds its own): destroying it (MainSaver.Restart) ends
+/// every subscription added to it.
 /// </summary>
 public class ProjectDependencyInstaller : AbstractDependencyInstaller
 {

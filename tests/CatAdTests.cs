@@ -109,8 +109,8 @@ public class CatAdTests
         double likes = Eps() * 3600 * settings.IdleCoinMultiplier;
         double coins = likes * settings.CoinsPerLike;
         BigDouble coins0 = player.Coins.Value, likes0 = player.PrestigeLikes.Value;
-        GameObject popup = GameObject.Find("WelcomebackPopup");
-        popup.SetActive(false);
+        GameObject popup = GameHost.Find<WelcomeBackManager>().transform.Find("WelcomebackPopup").gameObject;
+        Assert.False(popup.activeSelf);
 
         Away(player, 3600);
 
@@ -129,6 +129,29 @@ public class CatAdTests
         // One daily double a day (Resources/ad_caps.tsv): the button gives way to the plain one.
         EngineHost.Run(1f, 0.1f);
         Assert.False(doubleButton.activeSelf);
+    }
+
+    [Fact]
+    public void ARestartAfterAnHourAwayPaysTheWelcomeBackOfThatHour()
+    {
+        var player = StartWithAnAgent();
+        GameHost.Find<AdManager>().ShowCatAd();
+        player.RideTimer.Value = 2 * Hour;
+        EngineHost.Run(3f, 0.1f);
+        // The cat's first level (×1.5) lasts the whole hour.
+        double likes = Eps() * Hour, coins = likes * GameHost.Resolve<GameSettings>().CoinsPerLike;
+        BigDouble coins0 = player.Coins.Value, likes0 = player.PrestigeLikes.Value;
+        float cat = player.CatTimer.Value, ride = player.RideTimer.Value;
+        EngineHost.Pause();
+
+        EngineHost.PassTimeWithoutFrames(Hour);
+        player = Play.Main(server: GameHost.Server);
+
+        Assert.True(GameHost.Find<WelcomeBackManager>().transform.Find("WelcomebackPopup").gameObject.activeSelf);
+        Assert.InRange((player.Coins.Value - coins0).ToDouble(), coins * 0.999, coins * 1.001);
+        Assert.InRange((player.PrestigeLikes.Value - likes0).ToDouble(), likes * 0.999, likes * 1.001);
+        Assert.InRange(player.CatTimer.Value, cat - Hour - 1, cat - Hour);
+        Assert.InRange(player.RideTimer.Value, ride - Hour - 1, ride - Hour);
     }
 
     [Theory]

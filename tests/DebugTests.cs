@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Big;
 using UnityEngine;
@@ -38,6 +39,26 @@ public class DebugTests
         Assert.NotSame(debug, GameHost.Find<DebugManager>());
         Assert.Equal("de", GameHost.Resolve<PlayerData>().Language);
         Assert.Equal("Kellerclub", LocationName());
+    }
+
+    [Fact]
+    public void AReloadOfMainLeavesOneGameEarning()
+    {
+        DebugManager debug = Start();
+        PlayerData player = GameHost.Resolve<PlayerData>();
+        GameHost.Resolve<TutorialService>().SkipAllTutorials();
+        player.SlotStates[0].InvestmentLevel.Value = 1;
+        Func<BigDouble> minute = () =>
+        {
+            BigDouble likes = player.PrestigeLikes.Value;
+            EngineHost.Run(60f, 0.1f);
+            return player.PrestigeLikes.Value - likes;
+        };
+        BigDouble before = minute();
+
+        debug.ChangeLanguage("de");
+        Assert.True(GameHost.RunUntilMain(), "Main not reloaded");
+        Assert.Equal(before.ToDouble(), minute().ToDouble(), 0);
     }
 
     // The map's name of the first location.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using PlayFab.Stub;
 using Spine.Unity;
 using UniRx;
 using UnityEngine;
@@ -44,11 +43,9 @@ public class MapStoryTests
         // Time away is caught up at the next start.
         GameHost.Resolve<MainSaver>().Save(player, "test");
         float left = player.RideTimer.Value;
-        double away = Time.realtimeSinceStartup + 1000;
-        EngineHost.Run(2f, 0.1f);
-        GameHost.Server.Clock = () => PlayFabServer.StartDate.AddSeconds(away + Time.realtimeSinceStartup);
+        EngineHost.PassTimeWithoutFrames(1000f);
         player = Play.Main(server: GameHost.Server);
-        Assert.InRange(player.RideTimer.Value, left - 1010, left - 1000);
+        Assert.InRange(player.RideTimer.Value, left - 1001, left - 999);
 
         // A skipped map ad changes nothing; a watched one ends the cooldown and counts a ride.
         int rides = player.LifetimeRides.Value;

@@ -49,8 +49,12 @@ public class MenuTests
         Back();
         Assert.Equal(Menu.None, ui.ParentMenuOpen.Value);
         Assert.Equal(Menu.None, ui.MenuOpen.Value);
-        Back();
-        Assert.Equal(Menu.AndroidQuitPopup, ui.MenuOpen.Value);
+        // Back opens the quit popup each time that nothing is open, and closes it.
+        foreach (Menu menu in new[] { Menu.AndroidQuitPopup, Menu.None, Menu.AndroidQuitPopup })
+        {
+            Back();
+            Assert.Equal(menu, ui.MenuOpen.Value);
+        }
         Assert.False(EngineHost.QuitRequested);
 
         Assert.Contains("Saving (app_quit)", Play.Log(() => EngineHost.Click(GameObject.Find("QuitButton"))));

@@ -109,6 +109,8 @@ public class NotificationTests
         Assert.Equal(own.Keys.Concat(new[] { "Ads_Session", "Ads_Lifetime", "Purchases", "Current_Gems", "Session_Number",
             "Prestiges", "Lifetime_Gems", "Max_Level", "Lifetime_Money_Exponent", "Max_Plots_Opened" }), firebase.Select(p => p.Name));
         Assert.Equal(GameHost.Resolve<PlayerData>().SessionNumber.Value.ToString(), firebase.Single(p => p.Name == "Session_Number").Value);
+        Assert.Equal(GameHost.Resolve<PlayerData>().playerId, FirebaseAnalytics.UserId);
+        Assert.Equal("False", FirebaseAnalytics.UserProperties["AppGenuine"]);
         // Facebook gets the value to sum, without the event's parameters.
         var fb = Facebook.Unity.FB.LoggedAppEvents.Single(e => e.LogEvent == "Test_Event");
         Assert.Equal(2f, fb.ValueToSum);
@@ -137,9 +139,6 @@ public class NotificationTests
     {
         Start();
         var xpromo = GameHost.Find<XPromoManager>();
-        foreach (var go in new[] { xpromo.FARMAWAYPopupContent, xpromo.FARMAWAYButonContent, xpromo.MOREGAMESPopupContent, xpromo.MOREGAMESButonContent })
-            go.SetActive(false);
-        xpromo.setupXPromo();
         Assert.True(xpromo.FARMAWAYPopupContent.activeSelf && xpromo.FARMAWAYButonContent.activeSelf);
         Assert.False(xpromo.MOREGAMESPopupContent.activeSelf || xpromo.MOREGAMESButonContent.activeSelf);
 

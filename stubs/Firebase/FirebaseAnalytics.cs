@@ -1,5 +1,5 @@
-// Stand-in for Firebase Analytics for Unity (Firebase.Analytics): keeps the logged events.
-// Read-out for hosts/tests: FirebaseAnalytics.LoggedEvents. User id and properties are not kept.
+// Stand-in for Firebase Analytics for Unity (Firebase.Analytics): keeps the logged events, the user id
+// and the user properties. Read-out for hosts/tests: FirebaseAnalytics.LoggedEvents, UserId, UserProperties.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
@@ -14,19 +14,29 @@ namespace Firebase.Analytics
             LoggedEvents.Add((name, parameters));
         }
 
+        public static string UserId { get; private set; }
+        public static readonly Dictionary<string, string> UserProperties = new Dictionary<string, string>();
+
         public static void SetUserId(string userId)
         {
+            UserId = userId;
         }
 
         public static void SetUserProperty(string name, string property)
         {
+            UserProperties[name] = property;
         }
 
 #pragma warning disable CA2255
         [ModuleInitializer]
         internal static void RegisterReset()
         {
-            UnityEngine.EngineHost.ResetHooks += () => LoggedEvents.Clear();
+            UnityEngine.EngineHost.ResetHooks += () =>
+            {
+                LoggedEvents.Clear();
+                UserId = null;
+                UserProperties.Clear();
+            };
         }
 #pragma warning restore CA2255
     }

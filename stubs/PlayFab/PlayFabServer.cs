@@ -34,8 +34,9 @@ namespace PlayFab.Stub
         /// <summary>Title data ("Settings" holds the game's settings overrides as a JSON string).</summary>
         public readonly Dictionary<string, string> TitleData = new Dictionary<string, string>();
         public readonly List<PlayFabAccount> Accounts = new List<PlayFabAccount>();
-        /// <summary>Server time (GetTime); by default it moves with the engine's real time.</summary>
-        public Func<DateTime> Clock = () => StartDate.AddSeconds(Time.realtimeSinceStartup);
+        // Server time (GetTime): StartDate when the server is made, then the host's time, which goes on
+        // across game restarts (and the time passed between them).
+        readonly double created = Time.hostTimeD;
         /// <summary>Names of the calls answered so far, in order.</summary>
         public readonly List<string> Calls = new List<string>();
 
@@ -73,7 +74,7 @@ namespace PlayFab.Stub
             switch (api)
             {
                 case "GetTime":
-                    return Ok(new JsonObject { ["Time"] = Clock().ToString("yyyy-MM-ddTHH:mm:ss.fffZ") });
+                    return Ok(new JsonObject { ["Time"] = StartDate.AddSeconds(Time.hostTimeD - created).ToString("yyyy-MM-ddTHH:mm:ss.fffZ") });
                 case "UpdateUserTitleDisplayName":
                     var name = (string)body["DisplayName"];
                     if (name == null || name.Length < 3 || name.Length > 25)

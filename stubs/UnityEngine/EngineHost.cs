@@ -98,11 +98,13 @@ namespace UnityEngine
             }
         }
 
+        // As in Unity, a behaviour enabled during the pass joins it at the next frame.
         static void CallEach(Msg msg)
         {
             SortedLive();
-            foreach (var mb in msg == Msg.Update ? withUpdate : withLateUpdate)
-                if (mb.started && !mb.destroyed && mb.enabled && mb.gameObject.liveActive) Call(mb, msg);
+            Func<MonoBehaviour, bool> live = mb => mb.started && !mb.destroyed && mb.enabled && mb.gameObject.liveActive;
+            foreach (var mb in (msg == Msg.Update ? withUpdate : withLateUpdate).Where(live).ToArray())
+                if (live(mb)) Call(mb, msg);
         }
 
         // Behaviours by [DefaultExecutionOrder] (stable), rebuilt only when the set changed.

@@ -9,6 +9,9 @@ namespace UnityEngine
     public static class Time
     {
         internal static double timeD, unscaledTimeD;
+        // The host's own time (a wall clock): it runs on across engine resets, as real time runs on
+        // when an app restarts.
+        internal static double hostTimeD;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime => deltaTime;
         public static float time => (float)timeD;
@@ -21,9 +24,14 @@ namespace UnityEngine
             deltaTime = dt;
             timeD += dt;
             unscaledTimeD += dt;
+            hostTimeD += dt;
             frameCount++;
         }
-        internal static void PassUnscaled(float seconds) => unscaledTimeD += seconds;
+        internal static void PassUnscaled(float seconds)
+        {
+            unscaledTimeD += seconds;
+            hostTimeD += seconds;
+        }
         internal static void Reset()
         {
             timeD = unscaledTimeD = 0;
@@ -45,7 +53,8 @@ namespace UnityEngine
     {
         public static string version => EngineHost.ApplicationVersion;
         public static string identifier => EngineHost.ApplicationIdentifier;
-        public static bool genuine => true;
+        // No stand-in passes a genuineness check.
+        public static bool genuine => false;
         public static bool genuineCheckAvailable => true;
         public static int targetFrameRate { get; set; } = -1;
         public static void Quit() => EngineHost.QuitRequested = true;
