@@ -23,6 +23,7 @@ public class GoalBannerItem : MonoBehaviour
   [SerializeField] Text AvatarName;
   [SerializeField] GameObject LoadingOverlay;
   [SerializeField] Text BannerText;
+  [SerializeField] MegaRewardStepIcon[] MegaRewardSteps;
 
   int sortingOrder;
   GameObject m_avatarObject = null;
@@ -42,6 +43,11 @@ public class GoalBannerItem : MonoBehaviour
       // Null items are filtered out, so the text keeps its last value while no goal is shown.
       goals.CurrentBannerGoalItem.Where(itm => itm != null).Select(itm => gievDescLocText(itm)).SubscribeToText(BannerText).AddTo(this);
       bindAvatarCreation();
+      // Each step icon lights once the mega reward step reaches its index.
+      for (int step = 0; step < MegaRewardSteps.Length; step++)
+      {
+        MegaRewardSteps[step].Init(step, player);
+      }
     }
     else if (player.TutorialStep.Value < 22)
     {

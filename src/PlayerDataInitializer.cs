@@ -72,8 +72,12 @@ public class PlayerDataInitializer : IInitializable
         if (player.Avatar.EquippedItems.Count == 0)
         {
             foreach (EquippableItemData item in EquippableItemParser.ParseEquippableItems(player.Avatar.gender).Values)
+            {
                 if (item.tags.Contains(EquippableItemData.TAG_DEFAULT))
+                {
                     player.Avatar.EquippedItems[item.type] = item.id;
+                }
+            }
             player.Avatar.EquippedItems[EquippableItemType.Outfit] = EquippableItemData.EMPTY.id;
         }
     }

@@ -106,7 +106,8 @@ public class SlotEconomyRunner : IInitializable
 			.CombineLatest(catRunner.CatProfitMultiplier, (a, b) => a*b)
 			.CombineLatest(upgrades.CurrentFollowersMultiplier, (a, b) => a*b)
 			.CombineLatest(cloths.TotalLikeboostMultiplier, (a, b) => a*b)
-			.CombineLatest(ProfitMultiplier, (a, b) => a*b).CombineLatest(CutTimeProfitMultiplier, (a, b) => a*b)
+			.CombineLatest(ProfitMultiplier, (a, b) => a*b)
+			.CombineLatest(CutTimeProfitMultiplier, (a, b) => a*b)
 			.Select(m => m.RoundSmall(200)).ToReactiveProperty();
 
 		// Milestones owned one level ahead, used to preview the effect of the next invest.
@@ -119,7 +120,8 @@ public class SlotEconomyRunner : IInitializable
 			.CombineLatest(catRunner.CatProfitMultiplier, (a, b) => a*b)
 			.CombineLatest(upgrades.CurrentFollowersMultiplier, (a, b) => a*b)
 			.CombineLatest(cloths.TotalLikeboostMultiplier, (a, b) => a*b)
-			.CombineLatest(ProfitMultiplier, (a, b) => a*b).CombineLatest(CutTimeProfitMultiplier, (a, b) => a*b)
+			.CombineLatest(ProfitMultiplier, (a, b) => a*b)
+			.CombineLatest(CutTimeProfitMultiplier, (a, b) => a*b)
 			.Select(m => m.RoundSmall(200)).ToReactiveProperty();
 		
 		// Profit per tick times TicksPerSecond. An inactive slot earns 0. Switch drops the

@@ -43,12 +43,18 @@ public class TutorialService
     }
 
     /// <summary>
-    /// Moves to the last step and counts the goals tutorial as completed and claimed.
+    /// Moves to the last step and counts the goals tutorial as completed and claimed; the mega
+    /// reward step moves on with each claim skipped, as a real claim moves it.
     /// </summary>
     public void SkipAllTutorials()
     {
         player.TutorialStep.Value = Mathf.Max(player.TutorialStep.Value, TutorialData.Count - 1);
-        player.PlayerGoalsClaimed.Value = Mathf.Max(player.PlayerGoalsClaimed.Value, TutorialGoals);
+        int skipped = TutorialGoals - player.PlayerGoalsClaimed.Value;
+        if (skipped > 0)
+        {
+            player.PlayerGoalsMegaRewardStep.Value += skipped;
+            player.PlayerGoalsClaimed.Value = TutorialGoals;
+        }
         player.PlayerGoalsCompleted.Value = Mathf.Max(player.PlayerGoalsCompleted.Value, TutorialGoals);
     }
 }

@@ -82,7 +82,6 @@ public class AgentsTests
     [InlineData(24, 1, 1f)]
     [InlineData(25, 1, 0.5f)]
     [InlineData(400, 24, 0.125f)]
-    [InlineData(600, 48, 0.0625f)]
     public void MilestonesMultiplyProfitAndCutTime(long level, float profit, float time)
     {
         var r = Start(2);

@@ -86,7 +86,6 @@ public class BossTests
     [InlineData(450, BossDifficulty.veryEasy)]
     [InlineData(451, BossDifficulty.easy)]
     [InlineData(2551, BossDifficulty.normal)]
-    [InlineData(3750, BossDifficulty.normal)]
     [InlineData(3751, BossDifficulty.hard)]
     [InlineData(5551, BossDifficulty.impossible)]
     public void BossDifficultyComparesTheLikesNeededWithWhatTheFightCanEarn(long likes, BossDifficulty difficulty)

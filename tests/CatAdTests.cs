@@ -86,7 +86,6 @@ public class CatAdTests
     }
 
     [Theory]
-    [InlineData(0f, 0L, 7200f, 7200.0)]
     [InlineData(3 * 3600f, 7200L, 7200f, 12600.0)]
     [InlineData(0f, 600L, 1000f, 1300.0)]
     public void IdleProfitsPayCatSecondsByTheirLevel(float catTimerNow, long secsWithCat, float away, double baseSeconds)

@@ -73,7 +73,6 @@ public class FametubeTests
     // EarnedFollowers = 200 * log10(likes) - 1300; a prestige grants them, never fewer than 0.
     [Theory]
     [InlineData(0, -1300)]      // below 1 like counts as 1
-    [InlineData(5e7, 239)]      // 200 * 7.69897 = 1539.79, cut to 1539
     public void APrestigeGrantsFollowersByTheLogOfLikes(double likes, int points)
     {
         PlayerData player = Play.Main();

@@ -29,13 +29,9 @@ public class GoalsTests
         Assert.Equal("Invest in Leo the Photographer up to level 10", banner.GetComponentsInChildren<Text>(true).Single(t => t.gameObject.name == "BannerText").text);
         Assert.Equal("Stella Star", banner.GetComponentsInChildren<Text>(true).Single(t => t.gameObject.name == "AvatarName").text);
 
-        player.Coins.Value = 50;
-        long gems = player.Gems.Value;
         player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 9;
         Assert.Equal(3, player.PlayerGoalsCompleted.Value);
         player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 10;
-        Assert.Equal(gems + 2, player.Gems.Value);
-        Assert.Equal(new BigDouble(100), player.Coins.Value);
         player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 11;
         EngineHost.Run(1.5f, 0.1f);
 
@@ -53,22 +49,25 @@ public class GoalsTests
         Assert.Equal(Menu.Map, ((UIStateGoal)mapGoal.Data.Goal).Menu);
         Assert.True(banner.gameObject.activeSelf);
 
+        // The claim after a mega reward pays the mini reward.
+        player.Coins.Value = 50;
+        long gems = player.Gems.Value;
         GameHost.Resolve<UIState>().OpenMenu(Menu.Map);
         EngineHost.Run(0.5f, 0.1f);
+        Assert.Equal(gems + 2, player.Gems.Value);
+        Assert.Equal(new BigDouble(100), player.Coins.Value);
         Assert.Equal(5, player.PlayerGoalsCompleted.Value);
         Assert.Equal(2, completedEvents);
         Assert.Equal(2, Logged("Goal_Completed"));
     }
 
-    [Theory]
-    [InlineData(-1, 0, 2, 0)]
-    [InlineData(2, 3, 20, 1)]
-    public void EveryFourthClaimGivesTheMegaReward(int stepBefore, int stepAfter, long gemReward, int megaRewards)
+    // The tutorial's three goals, skipped, count as three claims: the next one is the fourth.
+    [Fact]
+    public void EveryFourthClaimGivesTheMegaReward()
     {
         var player = Play.Main();
         GameHost.Find<DebugManager>().SkipTutorial();
         EngineHost.Run(1.5f, 0.1f);
-        player.PlayerGoalsMegaRewardStep.Value = stepBefore;
         player.PrestigeLikes.Value = 1000;
         long gems = player.Gems.Value;
         int owned = player.OwnedItems.Count;
@@ -77,13 +76,13 @@ public class GoalsTests
 
         player.SlotStates.Single(s => s.Agent.id == "Leo").InvestmentLevel.Value = 10;
 
-        Assert.Equal(stepAfter, player.PlayerGoalsMegaRewardStep.Value);
-        Assert.Equal(gems + gemReward, player.Gems.Value);
-        Assert.Equal(megaRewards, player.PlayerGoalsRewardsClaimed.Value);
-        Assert.Equal(megaRewards == 1, icon.gameObject.activeSelf);
-        Assert.Equal(1000 + 100 * megaRewards, player.PrestigeLikes.Value.ToDouble(), 3);
-        Assert.Equal(owned + megaRewards, player.OwnedItems.Count);
-        Assert.Equal(megaRewards == 1, Logged("MegaReward_Claimed") > 0);
+        Assert.Equal(3, player.PlayerGoalsMegaRewardStep.Value);
+        Assert.Equal(gems + 20, player.Gems.Value);
+        Assert.Equal(1, player.PlayerGoalsRewardsClaimed.Value);
+        Assert.True(icon.gameObject.activeSelf);
+        Assert.Equal(1100, player.PrestigeLikes.Value.ToDouble(), 3);
+        Assert.Equal(owned + 1, player.OwnedItems.Count);
+        Assert.True(Logged("MegaReward_Claimed") > 0);
     }
 
     [Fact]

@@ -17,7 +17,7 @@ static class Play
         if (settings != null) server.TitleData["Settings"] = settings;
         GameHost.Boot(server);
         Assert.True(GameHost.RunUntilMain(), "Main not reached");
-        EngineHost.Errors.Clear();
+        Assert.Empty(EngineHost.Errors);
         return GameHost.Resolve<PlayerData>();
     }
 

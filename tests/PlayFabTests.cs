@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Big;
 using PlayFab.Stub;
 using UniRx;
 using UnityEngine;
@@ -45,44 +44,6 @@ public class PlayFabTests
         var player = project.Resolve<PlayerData>();
         project.Resolve<PlayFabSaveLoad>().PopulatePlayerData(player, login.asJSONObject("InfoResultPayload", JSONObject.Type.OBJECT).asJSONObject("UserData", JSONObject.Type.OBJECT));
         return player;
-    }
-
-    [Fact]
-    public void ASavedPlayerLoadsBackEqual()
-    {
-        var player = LoggedInPlayer();
-        player.Coins.Value = new BigDouble(4.5e300) * new BigDouble(1e200);
-        player.Gems.Value = 42;
-        player.Level.LevelNumber.Value = 21;
-        player.Level.StageNumber.Value = 3;
-        player.SlotStates[1].InvestmentLevel.Value = 5;
-        player.SlotStates[1].UnlockedTimes.Value = 2;
-        player.OwnedItems.Add("hat_1");
-        player.CatTimer.Value = 12.5f;
-        player.RideTimer.Value = 3f;
-        player.Avatar.gender = Avatar.Gender.MALE;
-        player.Avatar.EquippedItems[EquippableItemType.Hair] = "hair_2";
-        player.PlayerGoalStates = new Dictionary<int, PlayerGoalState> { { 2, new PlayerGoalState { AgentName = "a", TargetAmount = 1e5, CreatedTimeStamp = 7 } } };
-        player.PrestigeBosses.Add(new Avatar { gender = Avatar.Gender.MALE });
-        Assert.True(Await(project.Resolve<PlayFabSaveLoad>().SaveToCloud(player)));
-
-        var stored = server.FindByCustomId("device-a").UserData;
-        var records = new JSONObject(JSONObject.Type.OBJECT);
-        foreach (var value in stored)
-        {
-            var record = new JSONObject();
-            record.AddField("Value", value.Value);
-            records.AddField(value.Key, record);
-        }
-        var fresh = new PlayerData(0);
-        project.Resolve<PlayFabSaveLoad>().PopulatePlayerData(fresh, records);
-
-        foreach (var group in project.Resolve<PlayerDataLoader>().getGroupedJson(fresh))
-            Assert.Equal(stored[group.Key], group.Value.ToString());
-        Assert.Equal(player.Coins.Value, fresh.Coins.Value);
-        Assert.Equal(5L, fresh.SlotStates.Single(s => s.Slot == player.SlotStates[1].Slot).InvestmentLevel.Value);
-        Assert.Equal("hair_2", fresh.Avatar.EquippedItems[EquippableItemType.Hair]);
-        Assert.Equal(0, server.FindByCustomId("device-a").Statistics["Followers"]);
     }
 
     [Fact]

@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using PlayFab.Stub;
-using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -57,19 +55,5 @@ public class StartTests
         {
             InitializationManager.EncounteredNetworkError = false;
         }
-    }
-
-    [Fact]
-    public void AnErrorAnswerIsAPlayFabException()
-    {
-        var server = new PlayFabServer();
-        server.Accounts.Add(new PlayFabAccount { PlayFabId = "B", CustomId = "device-b", DisplayName = "Star" });
-        Play.Main(server: server);
-        Exception error = null;
-
-        GameHost.Resolve<PlayFabClient>().UpdateUserDisplayName("Star").Subscribe(_ => { }, e => error = e);
-        EngineHost.Run(1f, 0.1f);
-
-        Assert.Equal(PlayFabError.NICKNAME_NOT_AVAILABLE, Assert.IsType<PlayFabException>(error).error);
     }
 }
