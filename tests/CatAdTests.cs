@@ -30,6 +30,8 @@ public class CatAdTests
             ApplicationStateTransition.State.PAUSED, ApplicationStateTransition.State.PLAYING, now);
     }
 
+    static GameObject WelcomeBackPopup() => GameHost.Find<WelcomeBackManager>().transform.Find("WelcomebackPopup").gameObject;
+
     [Fact]
     public void CatAdStartsTheBoostAndExtendsItUpToTheCap()
     {
@@ -108,7 +110,7 @@ public class CatAdTests
         double likes = Eps() * 3600 * settings.IdleCoinMultiplier;
         double coins = likes * settings.CoinsPerLike;
         BigDouble coins0 = player.Coins.Value, likes0 = player.PrestigeLikes.Value;
-        GameObject popup = GameHost.Find<WelcomeBackManager>().transform.Find("WelcomebackPopup").gameObject;
+        GameObject popup = WelcomeBackPopup();
         Assert.False(popup.activeSelf);
 
         Away(player, 3600);
@@ -146,7 +148,7 @@ public class CatAdTests
         EngineHost.PassTimeWithoutFrames(Hour);
         player = Play.Main(server: GameHost.Server);
 
-        Assert.True(GameHost.Find<WelcomeBackManager>().transform.Find("WelcomebackPopup").gameObject.activeSelf);
+        Assert.True(WelcomeBackPopup().activeSelf);
         Assert.InRange((player.Coins.Value - coins0).ToDouble(), coins * 0.999, coins * 1.001);
         Assert.InRange((player.PrestigeLikes.Value - likes0).ToDouble(), likes * 0.999, likes * 1.001);
         Assert.InRange(player.CatTimer.Value, cat - Hour - 1, cat - Hour);

@@ -11,7 +11,8 @@ namespace UnityEngine
         internal static double timeD, unscaledTimeD;
         // The host's own time (a wall clock): it runs on across engine resets, as real time runs on
         // when an app restarts.
-        internal static double hostTimeD;
+        static double hostTimeAtResetD;
+        internal static double hostTimeD => hostTimeAtResetD + unscaledTimeD;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime => deltaTime;
         public static float time => (float)timeD;
@@ -24,16 +25,12 @@ namespace UnityEngine
             deltaTime = dt;
             timeD += dt;
             unscaledTimeD += dt;
-            hostTimeD += dt;
             frameCount++;
         }
-        internal static void PassUnscaled(float seconds)
-        {
-            unscaledTimeD += seconds;
-            hostTimeD += seconds;
-        }
+        internal static void PassUnscaled(float seconds) => unscaledTimeD += seconds;
         internal static void Reset()
         {
+            hostTimeAtResetD += unscaledTimeD;
             timeD = unscaledTimeD = 0;
             deltaTime = 0;
             frameCount = 0;
