@@ -10,7 +10,7 @@ public class BaseData {
     public string Language;
 
     /// <summary>
-    /// Zero until the first start sets it.
+    /// The time the data was made; data made at time 0 keeps zero until the first start sets it.
     /// </summary>
     public long InstallTime;
     public LongReactiveProperty LastSessionStart = new LongReactiveProperty(0);
@@ -39,9 +39,10 @@ public class BaseData {
     public int AdsInLifetime;
 
     /// <summary>
-    /// The data is made when a session starts, so that is its session start.
+    /// The data is made when a session starts, so that is its install time and session start.
     /// </summary>
     public BaseData(long nowUtcTicks) {
+        InstallTime = nowUtcTicks;
         LastSessionStart.Value = nowUtcTicks;
     }
 }

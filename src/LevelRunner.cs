@@ -95,6 +95,12 @@ public class LevelRunner
         uiState.MenuOpen.Where(m => m == Menu.BossActive && CurrentData.Value.Type == LevelType.boss)
             .Subscribe(_ => StageActivated.Value = true)
             .AddTo(root);
+
+        // A game saved on a boss level resumes at the boss's intro.
+        if (CurrentData.Value.Type == LevelType.boss)
+        {
+            enterBossLevel();
+        }
     }
 
     /// <summary>

@@ -81,6 +81,23 @@ public class BossTests
         Assert.NotEqual(UILevelState.BOSS_LEVEL_FAILED, ui.LevelState.Value);
     }
 
+    [Fact]
+    public void AGameClosedDuringTheFightRestartsAtItsIntro()
+    {
+        StartFight();
+        EngineHost.Pause(); // saves level 20
+        EngineHost.Step();
+        EngineHost.Step();
+        PlayerData player = Play.Main(Settings, GameHost.Server);
+        var ui = GameHost.Resolve<UIState>();
+        EngineHost.Step(0.1f);
+        Assert.Equal((20L, Menu.BossInit), (player.Level.LevelNumber.Value, ui.MenuOpen.Value));
+        Assert.Equal(0f, GameHost.Resolve<BossRunner>().BossTimer.Value);
+        EngineHost.Run(4.5f, 0.1f);
+        Assert.Equal(Menu.BossActive, ui.MenuOpen.Value);
+        Assert.InRange(GameHost.Resolve<BossRunner>().BossTimer.Value, 29f, 29.9f);
+    }
+
     // Thresholds with 10 likes a tap, 5 likes a second and a 30 s fight: taps a second × 30 × 10 + 150.
     [Theory]
     [InlineData(450, BossDifficulty.veryEasy)]

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Big;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -59,6 +60,21 @@ public class DebugTests
         debug.ChangeLanguage("de");
         Assert.True(GameHost.RunUntilMain(), "Main not reloaded");
         Assert.Equal(before.ToDouble(), minute().ToDouble(), 0);
+    }
+
+    [Fact]
+    public void ResetSaveStartsAgainAsANewPlayer()
+    {
+        DebugManager debug = Start();
+        GameHost.Resolve<PlayerData>().Coins.Value = 1000;
+        debug.ResetSave();
+        for (int i = 0; i < 100 && SceneManager.GetActiveScene().name != "Initialize"; i++)
+            EngineHost.Step(0.1f);
+        Assert.True(GameHost.RunUntilMain(), "Main not reached after the reset");
+        EngineHost.Run(1f, 0.1f);
+        PlayerData player = GameHost.Resolve<PlayerData>();
+        Assert.Equal((BigDouble)0, player.Coins.Value);
+        Assert.Equal(0, player.DaysRetained.Value);
     }
 
     // The map's name of the first location.
