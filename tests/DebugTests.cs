@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Big;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -68,11 +67,7 @@ public class DebugTests
         DebugManager debug = Start();
         GameHost.Resolve<PlayerData>().Coins.Value = 1000;
         debug.ResetSave();
-        for (int i = 0; i < 100 && SceneManager.GetActiveScene().name != "Initialize"; i++)
-            EngineHost.Step(0.1f);
-        Assert.True(GameHost.RunUntilMain(), "Main not reached after the reset");
-        EngineHost.Run(1f, 0.1f);
-        PlayerData player = GameHost.Resolve<PlayerData>();
+        PlayerData player = SaveTests.MainAfterRestart();
         Assert.Equal((BigDouble)0, player.Coins.Value);
         Assert.Equal(0, player.DaysRetained.Value);
     }

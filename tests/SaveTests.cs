@@ -18,8 +18,8 @@ public class SaveTests
         return player;
     }
 
-    // Steps until the restart has loaded Initialize, then until Main is back.
-    static PlayerData MainAfterRestart()
+    // Steps until the restart has loaded Initialize, then until Main is back (DebugTests' reset save too).
+    internal static PlayerData MainAfterRestart()
     {
         for (int i = 0; i < 100 && SceneManager.GetActiveScene().name != "Initialize"; i++)
             EngineHost.Step(0.1f);
