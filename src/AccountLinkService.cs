@@ -91,6 +91,7 @@ public class AccountLinkService {
         } else {
             // Storing the app version records a refusal; boot auth is then skipped until state or
             // version is reset to "none".
+            player.SocialPlatformPermissionState = false;
             player.SocialPlatformPermissionAskedVersion = Application.version;
         }
     }

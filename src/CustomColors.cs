@@ -25,11 +25,11 @@ public class CustomColors : ICloneable
         this.mainG = mainG;
         this.shadowB = shadowB;
         this.mainB = mainB;
-        // The override flags come only from whether each main colour is non-clear, and shadow
-        // colours don't affect them.
-        this.overrideR = mainR != Color.clear;
-        this.overrideG = mainG != Color.clear;
-        this.overrideB = mainB != Color.clear;
+        // A channel is overridden when asked to or when its main colour is non-clear; shadow
+        // colours don't affect the flags.
+        this.overrideR = overrideR || mainR != Color.clear;
+        this.overrideG = overrideG || mainG != Color.clear;
+        this.overrideB = overrideB || mainB != Color.clear;
         // Without a tint it stays clear.
         if (tint.HasValue)
         {

@@ -13,10 +13,10 @@ public class ExternalTimeService : TimeService {
     public DateTime NowUTC() {
         if (isValid) {
             // Elapsed unscaled time since the last sync is added to the cloud time, so pausing or
-            // time scale does not skew it. Before any sync the base is DateTime's default value.
+            // time scale does not skew it. Before any sync the device's clock is used.
             return externalDateTimeAtSync.AddSeconds(Time.unscaledTime - unityTimeAtSync);
         } else {
-            return externalDateTimeAtSync.AddSeconds(Time.unscaledTime - unityTimeAtSync);
+            return DateTime.UtcNow;
         }
     }
     public long NowTicks() {
@@ -24,7 +24,7 @@ public class ExternalTimeService : TimeService {
             // Same offset expressed in ticks, e.g. 2.5 seconds adds 25,000,000 ticks.
             return externalTicksAtSync + System.Convert.ToInt64((Time.unscaledTime - unityTimeAtSync) * TimeSpan.TicksPerSecond);
         } else {
-            return externalTicksAtSync + System.Convert.ToInt64((Time.unscaledTime - unityTimeAtSync) * TimeSpan.TicksPerSecond);
+            return DateTime.UtcNow.Ticks;
         }
     }
 

@@ -153,11 +153,11 @@ public class FametubeManager : MonoBehaviour
     {
         // Null-object tier: LeaderboardTier.EMPTY means there is no next tier, so both bars show
         // full and the text drops the limit.
-        var nextLT = leaderboardService.CurrentLeaderboardTier.Select(lt => lt.nextLeaderboardTier(leaderboardService.LeaderboardTiers)).ToReactiveProperty();
+        var nextLT = leaderboardService.CurrentLeaderboardTier.Select(lt => lt.nextLeaderboardTier(leaderboardService.LeaderboardTiers)).ToReactiveProperty().AddTo(this);
 
         // The fill is capped at 1, because followers can pass the next limit before the current
         // tier updates.
-        player.Followers.Subscribe(f =>
+        player.Followers.CombineLatest(nextLT, (f, lt) => f).Subscribe(f =>
         {
             if (nextLT.Value != LeaderboardTier.EMPTY)
             {
@@ -174,7 +174,7 @@ public class FametubeManager : MonoBehaviour
         // The new-followers bar previews the total after a prestige: current followers plus earned
         // followers, with negative earnings counted as zero. For example, with 400 followers, +200
         // earned and a next-tier limit of 1000, it shows 0.6.
-        Observable.CombineLatest(game.EarnedFollowers.Select(e => Math.Max(0, e)), player.Followers, (earned, f) => earned + f)
+        Observable.CombineLatest(game.EarnedFollowers.Select(e => Math.Max(0, e)), player.Followers, (earned, f) => earned + f).CombineLatest(nextLT, (ef, lt) => ef)
             .Subscribe(ef =>
             {
                 if (nextLT.Value != LeaderboardTier.EMPTY)
@@ -360,10 +360,10 @@ public class FametubeManager : MonoBehaviour
         player.PrestigeLikes
             .Select(pl => pl.Floor(2)).Select(pl => BigString.ToString(pl, 2))
             .SubscribeToText(LikeAmountText).AddTo(this);
-        game.EarnedFollowers
+        game.EarnedFollowers.Select(e => Math.Max(0, e))
             .Select(ef => "+" + ef.ToString())
             .SubscribeToText(NewFollowersAmountText).AddTo(this);
-        game.EarnedFollowers
+        game.EarnedFollowers.Select(e => Math.Max(0, e))
             .Select(ef => settings.PrestigeProfitMultiplierBasePercentage * ef)
             .Select(percentage => "+" + percentage + "%")
             .SubscribeToText(LikeBoostText).AddTo(this);

@@ -73,7 +73,7 @@ public class GameAnalytics: IInitializable
 	public void SubscribeToEvents()
 	{
 		game.Player.UnlockedAchievementIDs.ObserveCountChanged()
-			.Where(count => count > 1)
+			.Where(count => count > 0)
 			.Select(count => game.Player.UnlockedAchievementIDs[count - 1])
 			.Subscribe(id =>
 		{

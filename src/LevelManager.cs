@@ -80,6 +80,7 @@ public class LevelManager : MonoBehaviour {
 	BossInitManager bossInitManager;
 
 	GameObject m_comment;
+	System.IDisposable m_hideStageFinished;
 
 	[Inject]
 	void Init() {
@@ -278,8 +279,9 @@ public class LevelManager : MonoBehaviour {
         m_comment.GetComponent<CommentItem>().SetupComment(comment);
 
         // The check for null skips destroying a comment that a newer call has already replaced.
-        Observable.Timer(System.TimeSpan.FromSeconds(3)).Where(_ => m_comment != null).Subscribe(_ => {
-            m_comment.DestroyAndNotify();
+        var shownComment = m_comment;
+        Observable.Timer(System.TimeSpan.FromSeconds(3)).Where(_ => shownComment != null).Subscribe(_ => {
+            shownComment.DestroyAndNotify();
         }).AddTo(this);
     }
 
@@ -373,8 +375,10 @@ public class LevelManager : MonoBehaviour {
     }
 
     void hideStageFinishedAfterDelay() {
-        // The check skips hiding the caption if it is already inactive.
-        Observable.Timer(System.TimeSpan.FromSeconds(0.8f)).Where(_ => StageFinishedFeedback.activeSelf).Subscribe(_ => {
+        // The check skips hiding the caption if it is already inactive; a re-shown caption
+        // replaces the earlier timer.
+        m_hideStageFinished?.Dispose();
+        m_hideStageFinished = Observable.Timer(System.TimeSpan.FromSeconds(0.8f)).Where(_ => StageFinishedFeedback.activeSelf).Subscribe(_ => {
             StageFinishedFeedback.SetActive(false);
         }).AddTo(this);
     }

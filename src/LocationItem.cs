@@ -51,7 +51,7 @@ public class LocationItem : MonoBehaviour {
 		// Unlock state is derived from the live follower count, so every view bound below
 		// re-evaluates whenever followers change, and it can also flip back to locked if the count
 		// drops below req.
-		unlocked = (from f in pd.Followers select f >= req).ToReactiveProperty();
+		unlocked = (from f in pd.Followers select f >= req).ToReactiveProperty().AddTo(this);
 
 		(from u in unlocked select !u).SubscribeToActive(UnpressedLocked).AddTo(this);
 		(from u in unlocked select !u).SubscribeToActive(PressedLocked).AddTo(this);

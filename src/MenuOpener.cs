@@ -31,8 +31,8 @@ public class MenuOpener : MonoBehaviour {
 		// A list holding only None also requires that no parent menu is open before the object
 		// counts as active.
 		if(menuSet.Count == 1 && menuSet.Contains(Menu.None)){
-			uiState.MenuOpen.Select(m => menuSet.Contains(m) == activeWhenOpen)
-				.CombineLatest(uiState.ParentMenuOpen, (a, b) => a && (b == Menu.None) == activeWhenOpen)
+			uiState.MenuOpen.Select(m => menuSet.Contains(m))
+				.CombineLatest(uiState.ParentMenuOpen, (a, b) => (a && b == Menu.None) == activeWhenOpen)
 				.DistinctUntilChanged().TakeUntilDestroy(this).SubscribeToActive (gameObject);
 		}
 		else {

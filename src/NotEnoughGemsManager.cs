@@ -29,9 +29,9 @@ public class NotEnoughGemsManager : MonoBehaviour
     protected void Start()
     {
 		Runner.MissingGems.Subscribe(missing => SetupBestGemPackIAP(missing)).AddTo(this);
-		// Gem effects play only for a completed purchase of the suggested pack while this menu is
-		// still open.
-		IAPs.IAPCompleted.Where(compl => uiState.MenuOpen.Value == Menu.NotEnoughGems).Where(compl=> compl.Item.ProductID == QuickBuyItem.ProductID)
+		// Gem effects play only for a completed quick buy of the suggested pack; the menu has closed
+		// by then.
+		IAPs.IAPCompleted.Where(compl => compl.Source == "quick buy").Where(compl=> compl.Item.ProductID == QuickBuyItem.ProductID)
 			.Subscribe(_ => SlerpSomeGems()).AddTo(this);
     }
 

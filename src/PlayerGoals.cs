@@ -112,7 +112,7 @@ public class PlayerGoals
     {
         if (item.Data.Goal.Type == PlayerGoalType.invest)
         {
-            return player.SlotStates.Find(s => s.Agent.id == item.State.AgentName).InvestmentLevel.Select(level => level >= item.State.TargetAmount);
+            return player.SlotStates.Find(s => s.Agent?.id == item.State.AgentName).InvestmentLevel.Select(level => level >= item.State.TargetAmount);
         }
         var menu = ((UIStateGoal)item.Data.Goal).Menu;
         return uiState.MenuOpen.Merge(uiState.ParentMenuOpen).Select(m => m == menu);

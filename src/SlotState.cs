@@ -25,7 +25,7 @@ public class SlotState
     {
         var json = new JSONObject();
         json.AddField("Slot", Slot);
-        json.AddField("Agent", Agent.id);
+        json.AddField("Agent", Agent?.id);
         if (InvestmentLevel.Value > 0)
             json.AddField("InvestmentLevel", InvestmentLevel.Value);
         if (UnlockedTimes.Value > 0)

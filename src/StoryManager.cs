@@ -58,7 +58,7 @@ public class StoryManager : MonoBehaviour
 			m_npc.StopAnimation();
 			// Hide the star character only after one second, giving the exit animation time to
 			// play.
-			Observable.Timer(TimeSpan.FromSeconds(1.0)).Subscribe(__ =>
+			Observable.Timer(TimeSpan.FromSeconds(1.0)).TakeUntil(storyService.StoryStarted).Subscribe(__ =>
 			{
 				m_npc.gameObject.SetActive(false);
 			}).AddTo(this);
@@ -165,7 +165,7 @@ public class StoryManager : MonoBehaviour
 		m_npc.TriggerAnimation("NPC_Listening", true);
 		triggerCommentAudio(player.Avatar, "Gibberish");
 
-		Observable.Timer(TimeSpan.FromSeconds(REPLYPAUSE)).Subscribe(__ =>
+		Observable.Timer(TimeSpan.FromSeconds(REPLYPAUSE)).TakeUntil(ss.Step.Where(s => s != step)).Subscribe(__ =>
 		{
 			bindAnimationsForStep(ss, step, g);
 		}).AddTo(g);

@@ -121,12 +121,14 @@ public class NotificationTests
     [InlineData("Location_Changed", "Location", "Gym_1")]
     [InlineData("Gem_Spend", "SpendType", "Test")]
     [InlineData("Deeplink", "Url", "game://open")]
+    [InlineData("Achievement_Unlocked", "Achievement_Name", "first_achievement")]
     public void GameEventsReachBothAnalytics(string eventName, string parameter, string value)
     {
         var player = Start();
         player.Gems.Value = 10;
         if (eventName == "Location_Changed") player.Location.Value = "Gym_1";
         else if (eventName == "Deeplink") EngineHost.OpenDeepLink(value);
+        else if (eventName == "Achievement_Unlocked") player.UnlockedAchievementIDs.Add(value);
         else GameHost.Resolve<GameService>().BuyWithGems(5, "Test", () => { });
 
         Assert.Equal(value, Flurry.Instance.LoggedEvents.Single(e => e.EventName == eventName).Parameters[parameter]);

@@ -56,6 +56,9 @@ public class PlayFabTests
         Assert.False(json.HasField("UnlockedTimes"));
         var back = loader.parseSlotState(new JSONObject(json.ToString()));
         Assert.Equal((3L, 0L, state.Agent), (back.InvestmentLevel.Value, back.UnlockedTimes.Value, back.Agent));
+        // An agent the configuration no longer has saves as none.
+        var gone = loader.parseSlotState(new JSONObject("{\"Slot\":9,\"Agent\":\"gone\"}")).toJSON();
+        Assert.Equal("{\"Slot\":9,\"Agent\":null}", gone.ToString());
     }
 
     [Fact]

@@ -57,7 +57,7 @@ public class PurchaseTests
     }
 
     [Fact]
-    public void AnApprovedPurchaseCreditsThePackOnceAndSavesForIt()
+    public void AnApprovedQuickBuyCreditsThePackOnceShowsItsGemsAndSaves()
     {
         var player = Play.Main();
         player.Gems.Value = 5;
@@ -66,7 +66,8 @@ public class PurchaseTests
         string log = Play.Log(() =>
         {
             UnityPurchasing.ApproveNextPurchase();
-            GameHost.Resolve<IAPService>().BuyIAP(IAPService.Items["gems_huge"], "test");
+            GameHost.Resolve<NotEnoughGemsRunner>().NotEnoughGems(400);
+            GameHost.Find<NotEnoughGemsManager>().QuickBuy();
             EngineHost.Run(2f, 0.1f);
         });
         Assert.Equal(405L, player.Gems.Value);
@@ -74,6 +75,8 @@ public class PurchaseTests
         Assert.Equal(followers + 100, player.Followers.Value);
         Assert.Equal(1, player.PurchasesMade.Value);
         Assert.Contains("Saving (iap)", log);
+        // The quick buy's gems fly in after the menu has closed.
+        Assert.True(AudioController.Instance.Sources.ContainsKey("GemsAppear"));
         Assert.Empty(EngineHost.Errors);
     }
 

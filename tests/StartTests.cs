@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using PlayFab.Stub;
 using UnityEngine;
@@ -15,6 +16,8 @@ public class StartTests
         Assert.Equal(1234f, GameHost.Resolve<GameSettings>().CatDuration);
         Assert.Equal(account.PlayFabId, player.playerId);
         Assert.NotEqual(0L, player.InstallTime);
+        // Before a cloud sync the clock is the device's.
+        Assert.InRange(new ExternalTimeService().NowUTC(), DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
 
         account.UserData["Currencies"] = "{\"Gems\":77}";
         account.DisplayName = "Tester";

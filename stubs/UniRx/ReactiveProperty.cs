@@ -9,12 +9,13 @@ namespace UniRx
     /// <summary>A value that is also a stream. A new subscriber gets the current value when the
     /// property has one; setting Value notifies only when it changes (the first value from a source
     /// always notifies); SetValueAndForceNotify always notifies. One made from a source has no value
-    /// until the source sends one.</summary>
+    /// until the source sends one; Dispose ends its subscription to the source.</summary>
     [Serializable]
-    public class ReactiveProperty<T> : IObservable<T>
+    public class ReactiveProperty<T> : IObservable<T>, IDisposable
     {
         T value;
         bool hasValue;
+        [NonSerialized] readonly IDisposable sourceSubscription;
         [NonSerialized] readonly ObserverList<T> observers = new ObserverList<T>();
 
         public ReactiveProperty() : this(default(T)) { }
@@ -27,8 +28,10 @@ namespace UniRx
 
         public ReactiveProperty(IObservable<T> source)
         {
-            source.Subscribe(new Relay<T>(v => Value = v, observers.OnError, () => { }));
+            sourceSubscription = source.Subscribe(new Relay<T>(v => Value = v, observers.OnError, () => { }));
         }
+
+        public void Dispose() => sourceSubscription?.Dispose();
 
         public bool HasValue => hasValue;
 
