@@ -97,7 +97,7 @@ public class AgentNodeController : MonoBehaviour
     /// </summary>
     string getAgentID(int stepsFromLast = 0)
     {
-        var unlockedAgents = game.EconomyRunners.Values.Where(er => er.myState.Active.Value).Select(er=>er.myState.Agent.id);
+        var unlockedAgents = game.EconomyRunners.Values.Where(er => er.myState.Active.Value).Select(er=>er.myState.Agent?.id);
         return unlockedAgents.ElementAtOrDefault(unlockedAgents.Count() - 1 - stepsFromLast);
     }
 

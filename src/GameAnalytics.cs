@@ -238,7 +238,7 @@ public class GameAnalytics: IInitializable
 			.Subscribe(_ => {
 				analytics.trackEvent("Plot_Unlocked", new Dictionary<string, string>{
 					{ "ID", KVP.Key.ToString() },
-					{ "Agent", KVP.Value.myState.Agent.id }
+					{ "Agent", KVP.Value.myState.Agent?.id }
 				});
 			}).AddTo(root);
 		});

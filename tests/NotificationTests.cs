@@ -122,6 +122,7 @@ public class NotificationTests
     [InlineData("Gem_Spend", "SpendType", "Test")]
     [InlineData("Deeplink", "Url", "game://open")]
     [InlineData("Achievement_Unlocked", "Achievement_Name", "first_achievement")]
+    [InlineData("Plot_Unlocked", "ID", "2")]
     public void GameEventsReachBothAnalytics(string eventName, string parameter, string value)
     {
         var player = Start();
@@ -129,6 +130,12 @@ public class NotificationTests
         if (eventName == "Location_Changed") player.Location.Value = "Gym_1";
         else if (eventName == "Deeplink") EngineHost.OpenDeepLink(value);
         else if (eventName == "Achievement_Unlocked") player.UnlockedAchievementIDs.Add(value);
+        else if (eventName == "Plot_Unlocked") // of an agent the configuration lacks, loaded as none
+        {
+            player.SlotStates[1].Agent = null;
+            player.SlotStates[1].InvestmentLevel.Value = 1;
+            Assert.DoesNotContain("Exception", Play.Log(() => EngineHost.Run(0.5f, 0.1f)));
+        }
         else GameHost.Resolve<GameService>().BuyWithGems(5, "Test", () => { });
 
         Assert.Equal(value, Flurry.Instance.LoggedEvents.Single(e => e.EventName == eventName).Parameters[parameter]);
