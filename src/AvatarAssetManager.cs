@@ -216,7 +216,7 @@ public class AvatarAssetManager : MonoBehaviour
         // Slots whose item attachment names the "_keep" region are left untouched: they are
         // neither cleared in the first pass nor given a new attachment in the second, so whatever
         // another item placed there stays visible.
-        List<string> idxAttachmentsWithKeepRegion = item.attachments.Where( a => a is SpineAtlasRegionAttachment && ((SpineAtlasRegionAttachment)a).region == "_keep" ).Select( a => a.slot )
+        List<string> keepRegionSlots = item.attachments.Where( a => a is SpineAtlasRegionAttachment && ((SpineAtlasRegionAttachment)a).region == "_keep" ).Select( a => a.slot )
                                                                     .ToList();
         // Every slot of this item type is cleared before the new attachments go on, so a slot the
         // new item does not use ends up empty rather than keeping the previous item's piece.
@@ -225,7 +225,7 @@ public class AvatarAssetManager : MonoBehaviour
         foreach ( string slotName in EquippableItemData.GetSlotNames( item.type )  )
         {
             // If an attachment exists on this slot for the incoming item, we don't need to clear it.
-            if ( idxAttachmentsWithKeepRegion.Contains( slotName ) )
+            if ( keepRegionSlots.Contains( slotName ) )
                 continue;
 
             Slot slot = skeletonRenderer.Skeleton.FindSlot( slotName );
@@ -242,7 +242,7 @@ public class AvatarAssetManager : MonoBehaviour
             EquippableItemAttachment attachment = item.attachments[i];
 
             // Skip attachments that are the _keep placeholder attachments. The placeholders indicate where we don't need to clear out an existing attachment
-            if ( idxAttachmentsWithKeepRegion.Contains( attachment.slot ) )
+            if ( keepRegionSlots.Contains( attachment.slot ) )
                 continue;
 
             Slot slot = skeletonRenderer.Skeleton.FindSlot( attachment.slot );

@@ -34,7 +34,7 @@ public class BossAvatarController : AbstractAvatarController {
       .Subscribe (CueNextAnimation)
       .AddTo (this);
 
-    // Maps elapsed time to levels 1..3. With a 30 s fight: t=30 gives 1, t=15 gives 2, t=0 gives 4
+    // Maps time left to levels 1..3. With a 30 s fight: t=30 gives 1, t=15 gives 2, t=0 gives 4
     // clamped to 3.
     bossRunner.BossTimer
       .Select (t => Math.Min (3, (int)(1f + 3 * (settings.BossLevelDurationSeconds - t) / settings.BossLevelDurationSeconds)))

@@ -40,12 +40,12 @@ public class BossLevelItem : MonoBehaviour {
 			levelRunner.enterBossLevel();
 		}).AddTo(this);
 
-		Image img = LevelBoss.GetComponent<Image>();
+		Image image = LevelBoss.GetComponent<Image>();
 		// The material is copied before the texture is set, so other images sharing the original
 		// material keep their own texture.
-		Material temp_m = new Material(img.material);
-		temp_m.SetTexture("_MainTex", tex);
-		img.material = temp_m;
+		Material bossMaterial = new Material(image.material);
+		bossMaterial.SetTexture("_MainTex", tex);
+		image.material = bossMaterial;
 
 	}
 }

@@ -42,13 +42,13 @@ public class CatAdRunner : IInitializable {
         
         // StartWith(true) lets the countdown run at startup, and the one-second delay makes it
         // restart on resume only after the idle catch-up below has subtracted the time away.
-        var resumesSong = applicationStateService.StateTransition
+        var resumes = applicationStateService.StateTransition
             .Select(t => t.IsResuming())
             .Where(t => t)
             .Delay(TimeSpan.FromSeconds(1))
             .StartWith(true);
 
-        var runnerPlays = resumesSong
+        var runnerPlays = resumes
             .CombineLatest(CatEventOn, (a, b) => a && b);
 
         var runnerStops = Observable.Merge(
@@ -118,7 +118,7 @@ public class CatAdRunner : IInitializable {
             })
             .AddTo(root);
 
-        var cat_ad_hint_goals = goals.CurrentActiveGoals.ObserveAdd()
+        var catAdHintGoals = goals.CurrentActiveGoals.ObserveAdd()
                 .Where(addEvent => (!tut.PlayerGoalsTutorialComplete.Value 
                     && addEvent.Value.Data.Goal.Type == PlayerGoalType.uistate 
                     && ((UIStateGoal) addEvent.Value.Data.Goal).Menu == Menu.CatAdEntry)
@@ -127,10 +127,10 @@ public class CatAdRunner : IInitializable {
 
         // While the hint tutorial goal is open and not yet complete, this emits true so the ad
         // shows as available even when no ad is ready or capping blocks it.
-        var cat_ad_hint_complete = cat_ad_hint_goals.SelectMany(cpg => cpg.Completed).Select(compl => !compl).StartWith(false);
+        var catAdHintOpen = catAdHintGoals.SelectMany(cpg => cpg.Completed).Select(compl => !compl).StartWith(false);
 
         CatAdAvailable = RXExt.And(ads.AdReady, AdCaps.placementEnabledByCapping(AdPlacement.cat))
-            .Or(cat_ad_hint_complete)
+            .Or(catAdHintOpen)
             .DistinctUntilChanged()
             .TakeUntilDestroy(root);
         
@@ -190,8 +190,8 @@ public class CatAdRunner : IInitializable {
         // The minus one puts exact hour boundaries in the lower tier. 1 to 14400 s is level 1,
         // 14401 s is level 2, and the result is capped at Levels.Count (6), which maps to
         // multiplier 1.
-        int electricChairLevel = (int) ((seconds - 1) / 3600);
-        return seconds == 0 ? 0 : Math.Min(1 + electricChairLevel / HOURS_PER_PROFIT_LEVEL, Levels.Count);
+        int hours = (int) ((seconds - 1) / 3600);
+        return seconds == 0 ? 0 : Math.Min(1 + hours / HOURS_PER_PROFIT_LEVEL, Levels.Count);
     }
 
     private float CatProfitLevelToMultiplier(int profitLevel) {

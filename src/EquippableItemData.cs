@@ -167,8 +167,8 @@ public class EquippableItemData
         };
         // Outfit gets every slot of every other type, with duplicates kept (Shirt lists "Hips04"
         // twice, and "Beard01" comes from both Hair and the outfit list).
-        var outfitSpecificSlots = slotsByItemType.SelectMany(i => i.Value).Concat(OUTFIT_SPECIFIC_SLOTS);
-        slotsByItemType[EquippableItemType.Outfit] = outfitSpecificSlots.ToArray();
+        var outfitSlots = slotsByItemType.SelectMany(i => i.Value).Concat(OUTFIT_SPECIFIC_SLOTS);
+        slotsByItemType[EquippableItemType.Outfit] = outfitSlots.ToArray();
 
         return slotsByItemType;
     }

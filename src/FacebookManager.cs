@@ -33,14 +33,14 @@ public class FacebookManager : MonoBehaviour
         // Does nothing when already logged in, so no loading operation is left waiting.
         if (!fb.IsLoggedToFacebook.Value)
         {
-            LoadingOperation item = new LoadingOperation(LoadingOperation.Operation.FACEBOOK, "Login_" + fromWhere);
-            applicationState.LoadingOperations.Add(item);
+            LoadingOperation loadingOperation = new LoadingOperation(LoadingOperation.Operation.FACEBOOK, "Login_" + fromWhere);
+            applicationState.LoadingOperations.Add(loadingOperation);
             // Take(1) removes the loading entry on the first login outcome, whether success,
             // failure or cancel. The subscription is made before fb.Login so that an event raised
             // at once is not missed.
             fb.FacebookEvents.Where((Tuple<FacebookEvent, object> e) => e.Item1 == FacebookEvent.LOGIN || e.Item1 == FacebookEvent.LOGIN_FAILED || e.Item1 == FacebookEvent.LOGIN_CANCELLED).Take(1).Subscribe(delegate
             {
-                applicationState.LoadingOperations.Remove(item);
+                applicationState.LoadingOperations.Remove(loadingOperation);
             }).AddTo(this);
             fb.Login(fromWhere);
         }

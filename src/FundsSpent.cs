@@ -7,13 +7,13 @@ using System;
 public class FundsSpent
 {
 	public Big.BigDouble amount;
-	public CurrencyType c;
+	public CurrencyType currency;
 	public string SpendType;
 
-	public FundsSpent(Big.BigDouble a, CurrencyType ct, string reason)
+	public FundsSpent(Big.BigDouble amount, CurrencyType currency, string reason)
 	{
-		this.amount = a;
-		this.c = ct;
+		this.amount = amount;
+		this.currency = currency;
 		this.SpendType = reason;
 	}
 
@@ -23,19 +23,19 @@ public class FundsSpent
 	/// </summary>
 	public Dictionary<string, string> asDictionary()
 	{
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		Dictionary<string, string> fields = new Dictionary<string, string>();
 
 		try
 		{
-			dictionary.Add("Amount", this.amount.ToString());
-			dictionary.Add("Currency", this.c.ToString());
-			dictionary.Add("SpendType", this.SpendType);
+			fields.Add("Amount", this.amount.ToString());
+			fields.Add("Currency", this.currency.ToString());
+			fields.Add("SpendType", this.SpendType);
 		}
 		catch (Exception ex)
 		{
-			dictionary.Add("Error", ex.Message);
+			fields.Add("Error", ex.Message);
 		}
 
-		return dictionary;
+		return fields;
 	}
 }

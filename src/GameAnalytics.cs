@@ -139,7 +139,7 @@ public class GameAnalytics: IInitializable
 			}).AddTo(root);
 
 		game.Spend
-			.Where(spend => spend.c == CurrencyType.Gem)
+			.Where(spend => spend.currency == CurrencyType.Gem)
 			.Subscribe(fundsSpent => {
 
 				analytics.trackEvent("Gem_Spend", fundsSpent.asDictionary());
@@ -217,8 +217,8 @@ public class GameAnalytics: IInitializable
             });
 		}).AddTo(root);
 
-		XPromoPlugin.XPromoActions.Subscribe(XPromoAction => {
-			analytics.trackEvent("X_Promo_Action", XPromoAction.asDictionary());
+		XPromoPlugin.XPromoActions.Subscribe(xPromoAction => {
+			analytics.trackEvent("X_Promo_Action", xPromoAction.asDictionary());
 		}).AddTo(root);
 
 		deeplinkWatcher.LaunchUrls.Subscribe(url => {

@@ -41,7 +41,7 @@ public class GoalBannerItem : MonoBehaviour
       .SubscribeToActive(this.gameObject)
       .AddTo(this);
       // Null items are filtered out, so the text keeps its last value while no goal is shown.
-      goals.CurrentBannerGoalItem.Where(itm => itm != null).Select(itm => gievDescLocText(itm)).SubscribeToText(BannerText).AddTo(this);
+      goals.CurrentBannerGoalItem.Where(itm => itm != null).Select(itm => giveDescLocText(itm)).SubscribeToText(BannerText).AddTo(this);
       bindAvatarCreation();
       // Each step icon lights once the mega reward step reaches its index.
       for (int step = 0; step < MegaRewardSteps.Length; step++)
@@ -71,14 +71,14 @@ public class GoalBannerItem : MonoBehaviour
 
     // Each new avatar gets a higher sorting order than the one it replaces.
     int localSorting = ++sortingOrder;
-    var localAvatarController = avatar.gender == Avatar.Gender.FEMALE ? FemaleItemAvatarPrefab : MaleItemAvatarPrefab;
+    var avatarPrefab = avatar.gender == Avatar.Gender.FEMALE ? FemaleItemAvatarPrefab : MaleItemAvatarPrefab;
 
-    var av = leaderboardService.CreateAvatar(localAvatarController, avatar, localSorting);
-    m_avatarObject = av.gameObject;
+    var avatarController = leaderboardService.CreateAvatar(avatarPrefab, avatar, localSorting);
+    m_avatarObject = avatarController.gameObject;
     // Don't limit its Y drawing space.
-    av.MaxRenderY = float.MaxValue; //Don't limit its Y drawing space
+    avatarController.MaxRenderY = float.MaxValue;
     // false keeps the prefab's local layout instead of preserving its world position.
-    av.gameObject.transform.SetParent(AvatarNode, false);
+    avatarController.gameObject.transform.SetParent(AvatarNode, false);
 
     AvatarName.text = avatar.DisplayName.Value;
     AvatarName.gameObject.SetActive(true);
@@ -94,7 +94,7 @@ public class GoalBannerItem : MonoBehaviour
     }
   }
 
-  string gievDescLocText(PlayerGoalItem item)
+  string giveDescLocText(PlayerGoalItem item)
   {
     try
     {

@@ -83,7 +83,7 @@ public class LocationItem : MonoBehaviour {
 		// player's current location.
 		player.Location.Select(l => l == locationID).CombineLatest(uiState.MenuOpen, (locMatches, menu) => locMatches && menu != Menu.PrestigeGoLive).SubscribeToActive(YouAreHereBadge).AddTo(this);
 		map.SelectedLocation.Where(l => l != locationID && LocationItemToggle.isOn).Subscribe(_ => LocationItemToggle.isOn = false).AddTo(this);
-		map.NextSuperStarLocation.Select(nlu => nlu == locationID).SubscribeToActive(SuperStarNode).AddTo(this);
+		map.NextSuperStarLocation.Select(location => location == locationID).SubscribeToActive(SuperStarNode).AddTo(this);
 
 		// Forced notify lets reselecting the same location still reach subscribers, which then
 		// turn other toggles off.

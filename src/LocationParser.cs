@@ -20,8 +20,8 @@ public class LocationParser
         {
             // Captures loop variable i; safe only because ToList evaluates within the same
             // iteration.
-            var locations = body.Where(line => line[i] != string.Empty).Select(line => line.asString(i, TSVExtracting.toError<string>(line))).ToList();
-            mapping[headers[i]] = locations;
+            var activities = body.Where(line => line[i] != string.Empty).Select(line => line.asString(i, TSVExtracting.toError<string>(line))).ToList();
+            mapping[headers[i]] = activities;
         }
 
         return mapping;

@@ -53,11 +53,11 @@ public class NpcContainer : MonoBehaviour
 			avatar = NpcParser.NpcToAvatar(avatarAssetManager.Npcs[npcName]);
 		}
 		npcController = avatarAssetManager.GetNpcAvatar(avatar, uiNpc, sortingLayerName, sortingOrder, base.transform, introAnimation, loopAnimation, tint);
-		Spine.Unity.SkeletonAnimation component = npcController.gameObject.GetComponent<Spine.Unity.SkeletonAnimation>();
+		Spine.Unity.SkeletonAnimation skeletonAnimation = npcController.gameObject.GetComponent<Spine.Unity.SkeletonAnimation>();
 		// Forces one zero-time update so the skeleton gets a pose in Start, before its first
 		// regular frame.
-		component.Update(0f);
-		component.LateUpdate();
+		skeletonAnimation.Update(0f);
+		skeletonAnimation.LateUpdate();
 	}
 
 	private Npc AvatarToNpc(Avatar avatar)

@@ -17,39 +17,39 @@ public class NpcParser
 
 	private static Npc LineToNpc(string[] line, Avatar.Gender gender)
 	{
-		string text = line.asString(0, line.toError<string>()).Trim();
+		string name = line.asString(0, line.toError<string>()).Trim();
 		Color skinColor = EquippableItemParser.HexToColor(line.asString(1, line.toError<string>()).Trim());
-		string text2 = line.asString(2, line.toError<string>()).Trim();
-		Dictionary<EquippableItemType, string> dictionary = new Dictionary<EquippableItemType, string>();
+		string itemList = line.asString(2, line.toError<string>()).Trim();
+		Dictionary<EquippableItemType, string> items = new Dictionary<EquippableItemType, string>();
 		// Empty entries are dropped, so a trailing comma or an empty cell gives an NPC with no
 		// items.
-		IEnumerable<string> enumerable = (from i in text2.Split(',')
-			where i.Length > 0
-			select i).ToList();
-		foreach (string item in enumerable)
+		IEnumerable<string> itemEntries = (from entry in itemList.Split(',')
+			where entry.Length > 0
+			select entry).ToList();
+		foreach (string item in itemEntries)
 		{
-			string[] array = item.Split(':');
+			string[] parts = item.Split(':');
 			// Each entry is "Type:id". A duplicate type throws in Add, and an unknown type name
 			// throws in Enum.Parse.
-			dictionary.Add((EquippableItemType)System.Enum.Parse(typeof(EquippableItemType), array[0]), array[1]);
+			items.Add((EquippableItemType)System.Enum.Parse(typeof(EquippableItemType), parts[0]), parts[1]);
 		}
-		return new Npc(text, gender, skinColor, dictionary);
+		return new Npc(name, gender, skinColor, items);
 	}
 
 	public static string NpcsToString(List<Npc> npcs)
 	{
-		StringBuilder stringBuilder = new StringBuilder();
+		StringBuilder tsv = new StringBuilder();
 		// The header names a Gender column, but rows contain only name, colour and items. The
 		// loader skips the header and does not read gender from rows.
-		stringBuilder.AppendLine("Name\tGender\tSkinColor\tItems");
+		tsv.AppendLine("Name\tGender\tSkinColor\tItems");
 		foreach (Npc npc in npcs)
 		{
-			string[] value = (from i in npc.Items
-				where i.Value != null && i.Value.Length > 0
-				select i.Key.ToString() + ":" + i.Value).ToArray();
-			stringBuilder.AppendLine(npc.Name + "\t" + EquippableItemParser.ColorToHex(npc.SkinColor) + "\t" + string.Join(",", value));
+			string[] itemEntries = (from item in npc.Items
+				where item.Value != null && item.Value.Length > 0
+				select item.Key.ToString() + ":" + item.Value).ToArray();
+			tsv.AppendLine(npc.Name + "\t" + EquippableItemParser.ColorToHex(npc.SkinColor) + "\t" + string.Join(",", itemEntries));
 		}
-		return stringBuilder.ToString();
+		return tsv.ToString();
 	}
 
 	public static Avatar NpcToAvatar(Npc npc)

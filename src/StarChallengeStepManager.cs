@@ -49,11 +49,11 @@ public class StarChallengeStepManager : MonoBehaviour
 
 	void setupFromAvatar(Avatar avatar)
 	{
-		var going = avatarMgr.CreateBossAvatar(avatar, renderToTexture.ContentNode).gameObject;
-		going.transform.localPosition = new Vector3(0f, -8.5f, 0f);
-		var t = renderToTexture.RenderFromCamera(going);
+		var bossObject = avatarMgr.CreateBossAvatar(avatar, renderToTexture.ContentNode).gameObject;
+		bossObject.transform.localPosition = new Vector3(0f, -8.5f, 0f);
+		var t = renderToTexture.RenderFromCamera(bossObject);
 		// The boss object is only needed to render the texture and is destroyed right after.
-		going.DestroyAndNotify();
+		bossObject.DestroyAndNotify();
 		// Copies the material so that setting the texture does not change the shared material used
 		// by other images.
 		var mat = new Material(Img.material);
