@@ -73,8 +73,7 @@ public class ClothStarsService : IInitializable {
     public float StarsToLikeBonus(float stars) {
         // Linear scale from 1x at zero stars, e.g. 25 of 50 stars with MaxClothLikeBonusX 2 gives
         // 1 + 0.5 * 2 = 2.
-        var like = 1 + (stars / maxStarAmount) * game.settings.MaxClothLikeBonusX;
-        return like;
+        return 1 + (stars / maxStarAmount) * game.settings.MaxClothLikeBonusX;
     }
 
     List<ClothStars> calculateClothesStarStatus(List<List<string>> tagLists) {
@@ -113,10 +112,10 @@ public class ClothStarsService : IInitializable {
         if (!string.IsNullOrEmpty(tag) && tag.Contains("Stars")) {
             // Tags are expected as TypeXAmount: the part before the first X is the enum name and
             // the part after it is the count.
-            string[] article = tag.Split("X".ToCharArray());
-            ClothStarsType t = article.asEnum<ClothStarsType>(0, article.toError<ClothStarsType>());
-            int a = article.asInt(1, article.toError<int>());
-            return new ClothStars(t, a);
+            string[] parts = tag.Split("X".ToCharArray());
+            ClothStarsType type = parts.asEnum<ClothStarsType>(0, parts.toError<ClothStarsType>());
+            int amount = parts.asInt(1, parts.toError<int>());
+            return new ClothStars(type, amount);
         }
         return null;
     }

@@ -66,8 +66,7 @@ public class DebugManager : MonoBehaviour
     {
         // With no saved language the last dropdown entry is selected; a saved language not in the
         // options gives FindIndex -1.
-        int value = (game.Player.Language != null && !(game.Player.Language == string.Empty)) ? LanguageDropdown.options.FindIndex((Dropdown.OptionData od) => od.text == game.Player.Language) : (LanguageDropdown.options.Count - 1);
-        LanguageDropdown.value = value;
+        LanguageDropdown.value = (game.Player.Language != null && !(game.Player.Language == string.Empty)) ? LanguageDropdown.options.FindIndex((Dropdown.OptionData od) => od.text == game.Player.Language) : (LanguageDropdown.options.Count - 1);
         ResetAchisButton.SetActive(false);
     }
 
@@ -112,7 +111,7 @@ public class DebugManager : MonoBehaviour
     {
         // The float math loses precision on large gem counts; 1,000 gems and times 1 gives 300,
         // while below about 167 gems the floor of 50 applies.
-        long amount = (long)(times * Mathf.Max(50f, (float)player.Gems.Value * 0.3f));
+        long amount = (long)(times * Mathf.Max(50f, player.Gems.Value * 0.3f));
         rewards.GiveReward(new Reward
         {
             Type = RewardType.addToGems,
@@ -166,17 +165,17 @@ public class DebugManager : MonoBehaviour
     {
         // Prestige likes equal earnings per second times the elapsed seconds; coins are that
         // figure scaled by coins per like and the idle multiplier.
-        BigDouble bigDouble = game.TotalEarningsPerSecond.Value * secs;
-        BigDouble bigDouble2 = bigDouble * gameSettings.CoinsPerLike * gameSettings.IdleCoinMultiplier;
+        BigDouble likes = game.TotalEarningsPerSecond.Value * secs;
+        BigDouble coins = likes * gameSettings.CoinsPerLike * gameSettings.IdleCoinMultiplier;
         rewards.GiveReward(new Reward
         {
             Type = RewardType.addToPrestigeLikes,
-            Amount = bigDouble
+            Amount = likes
         }, IncomeType.Debug);
         rewards.GiveReward(new Reward
         {
             Type = RewardType.addToCoins,
-            Amount = bigDouble2
+            Amount = coins
         }, IncomeType.Debug);
     }
 
@@ -184,8 +183,8 @@ public class DebugManager : MonoBehaviour
     {
         // Fills the prestige boss list up to six entries and adds nothing when six or more are
         // already present.
-        int num = Math.Max(0, 6 - player.PrestigeBosses.Count);
-        for (int i = 0; i < num; i++)
+        int missing = Math.Max(0, Avatar.MaxPrestigeBosses - player.PrestigeBosses.Count);
+        for (int i = 0; i < missing; i++)
         {
             player.PrestigeBosses.Add(new Avatar());
         }
@@ -195,15 +194,13 @@ public class DebugManager : MonoBehaviour
     {
         BaseData baseData = playerDataLoader.Create();
         Dictionary<string, JSONObject> groupedJson = playerDataLoader.getGroupedJson(baseData);
-        PlayFabClient playFabClient = this.playFabClient;
-        Dictionary<string, JSONObject> groupedJson2 = groupedJson;
-        Dictionary<string, int> dictionary = new Dictionary<string, int>();
-        dictionary.Add("Followers", 0);
-        dictionary.Add("SaveFileVersion", 0);
-        dictionary.Add("LoginTimeSeconds", 0);
+        Dictionary<string, int> statistics = new Dictionary<string, int>();
+        statistics.Add("Followers", 0);
+        statistics.Add("SaveFileVersion", 0);
+        statistics.Add("LoginTimeSeconds", 0);
         // The server data is overwritten with fresh defaults before the reload, so the next start
         // reads the reset save instead of the old one.
-        playFabClient.UpdatePlayerData(groupedJson2, dictionary, 7L).Subscribe(delegate
+        playFabClient.UpdatePlayerData(groupedJson, statistics, GameSettings.SAVE_FILE_VERSION).Subscribe(delegate
         {
             // The project context is destroyed before the Initialize scene loads, so bindings are
             // rebuilt from the reset data.
@@ -257,9 +254,7 @@ public class DebugManager : MonoBehaviour
 
     public void SetCharacterName(string name)
     {
-        PlayFabClient playFabClient = this.playFabClient;
-        string newName = name;
-        playFabClient.UpdateUserDisplayName(newName).CatchIgnore((WWWErrorException e) =>
+        playFabClient.UpdateUserDisplayName(name).CatchIgnore((WWWErrorException e) =>
         {
         }).Subscribe(delegate(JSONObject res)
         {
@@ -302,7 +297,6 @@ public class DebugManager : MonoBehaviour
 
     public void ToggleFPS()
     {
-        bool activeInHierarchy = FPSText.gameObject.activeInHierarchy;
-        FPSText.gameObject.SetActive(!activeInHierarchy);
+        FPSText.gameObject.SetActive(!FPSText.gameObject.activeInHierarchy);
     }
 }

@@ -124,7 +124,7 @@ public class FametubeBreakdownManager : MonoBehaviour
         BigDouble likes = player.PrestigeLikes.Value;
         // The like count is spread evenly over the roll time. For example, 3000 likes over 1.5 s
         // drain at 2000 per second.
-        BigDouble likeRollSpeed = likes * (float)(1f / duration);
+        BigDouble likeRollSpeed = likes * (1f / duration);
         ReactiveProperty<BigDouble> likeRollValue = new ReactiveProperty<BigDouble>(likes);
         LikeText.text = BigString.ToString(likeRollValue.Value, 2);
 
@@ -189,7 +189,7 @@ public class FametubeBreakdownManager : MonoBehaviour
                 // The cast truncates each frame's step, so the shown count can lag the real rate.
                 // The stopRoll handler writes the exact total at the end.
                 followersRollValue.Value += (int)(followerRollSpeed * Time.deltaTime);
-                addedLikeBonusRollValue.Value += (float)(addedLikeBonusRollSpeed * Time.deltaTime);
+                addedLikeBonusRollValue.Value += addedLikeBonusRollSpeed * Time.deltaTime;
 
             }).AddTo(m_currTierImage);
 

@@ -49,6 +49,6 @@ public class LevelDataTable
     private BigDouble NormalStageLikes(long level)
     {
         double likes = settings.LikeGradient * Math.Pow(Math.Max(1L, level), settings.LikeExponent) + settings.LikeIntersect;
-        return (BigDouble)Math.Max(1.0, Math.Floor(likes));
+        return Math.Max(1.0, Math.Floor(likes));
     }
 }

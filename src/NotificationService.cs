@@ -43,17 +43,15 @@ public class NotificationService : IInitializable
         // Skip(1) drops the header row. Column 0 must be the exact name of a MessageType member or
         // Enum.Parse throws, and column 2 is the localization key.
         var raw = TSVParser.parser.parseResource("LocalNotifications").Skip(1);
-        var Lines = raw.Select(line => new LocalNotificationItem((NotificationService.MessageType)Enum.Parse(typeof(NotificationService.MessageType), line[0]), line[2])).ToList();
-        return Lines;
+        return raw.Select(line => new LocalNotificationItem((NotificationService.MessageType)Enum.Parse(typeof(NotificationService.MessageType), line[0]), line[2])).ToList();
     }
 
-    private List<int> SetTimings()
+    private List<int> parseTimings()
     {
         var raw = TSVParser.parser.parseResource("LocalNotifications").Skip(1);
         // Column 4 is the timing. A missing or unreadable value becomes 0, and non-positive values
         // are dropped, so rows without a timing add text but no schedule slot.
-        var Lines = raw.Select(line => line.asInt(4, _ => 0)).Where(t => t > 0).ToList();
-        return Lines;
+        return raw.Select(line => line.asInt(4, _ => 0)).Where(t => t > 0).ToList();
     }
 
     [Inject]
@@ -64,7 +62,7 @@ public class NotificationService : IInitializable
             Debuggable.debug(this, "Initialising NotificationService.");
         }
 
-        m_messageTimings = SetTimings();
+        m_messageTimings = parseTimings();
         Items = parseLocalNotifications();
         // This clears anything still scheduled from a previous session as soon as the service is
         // built.
@@ -104,10 +102,10 @@ public class NotificationService : IInitializable
 
         // Each timing yields at most one message. It is skipped when no candidate survives the
         // filters.
-        foreach (var days in m_messageTimings)
+        foreach (var hours in m_messageTimings)
         {
             // Each timing is read as hours, so 24 gives a delay of one day.
-            var dayOffset = TimeSpan.FromHours(days);
+            var dayOffset = TimeSpan.FromHours(hours);
             var msg = createDayRetainedMessage(dayOffset, friends);
             if (msg != null) {
                 messages.Add(msg);

@@ -32,15 +32,11 @@ public class StoryConfigParser
 			var end_3 = (StoryCharacter)System.Enum.Parse(typeof(StoryCharacter), string.IsNullOrEmpty(end_3_str) ? "NONE":end_3_str);
 			var end = getEnding(id_str, end_1, end_2, end_3);
 
-			var ss = new StorySequence(id_str, initComment, dialogue, end);
-
-			return ss;
+			return new StorySequence(id_str, initComment, dialogue, end);
 		}).ToList();
 
 		// Duplicate story ids make ToDictionary throw.
-		var dict = storylist.ToDictionary(s => s.id, s => s);
-
-		return dict;
+		return storylist.ToDictionary(s => s.id, s => s);
 	}
 
 	/// <summary>

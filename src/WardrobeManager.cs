@@ -354,7 +354,7 @@ public class WardrobeManager : MonoBehaviour
     // balance at once, before the rolling stream produces anything. DistinctUntilChanged skips
     // rewriting text that is the same.
     player.Gems
-      .Select(g => new Big.BigDouble((double)g))
+      .Select(g => new Big.BigDouble(g))
       .ToRollingObservable(2f, 0f)
       .Select(gr => gr.ToLong())
       .StartWith(player.Gems.Value)

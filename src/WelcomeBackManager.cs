@@ -64,8 +64,8 @@ public class WelcomeBackManager : MonoBehaviour
             double elapsedTimeSinceLastSave = new System.TimeSpan(
                     timeService.NowTicks() - baseData.LastSaved
                     ).TotalSeconds;
-            BigDouble profit = earnings * (BigDouble)settings.CoinsPerLike * (BigDouble)settings.IdleCoinMultiplier;
-            BigDouble likes = earnings * (BigDouble)settings.IdleCoinMultiplier;
+            BigDouble profit = earnings * settings.CoinsPerLike * settings.IdleCoinMultiplier;
+            BigDouble likes = earnings * settings.IdleCoinMultiplier;
             
             if (profit >= 1 && likes >= 1)
             {
