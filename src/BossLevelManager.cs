@@ -65,7 +65,7 @@ public class BossLevelManager : MonoBehaviour {
 		if (settings.DebugBuild) {
 			bossRunner.NextBossLevelData.CombineLatest (game.TotalEarningsPerSecond, (bld, lps) =>
 				bossRunner.getBossDifficulty (bld.LikesToCompleteStage, lps).ToString ())
-				.Select (bld => "Boss: " + bld)
+				.Select (difficulty => "Boss: " + difficulty)
 				.SubscribeToText (DBGBossDifficultyText)
 				.AddTo (this);
 		}
@@ -103,8 +103,8 @@ public class BossLevelManager : MonoBehaviour {
 		// Opponent likes per second scale the particle rate, capped at 1; for example 100 opponent
 		// likes per second gives 0.5, so 7 particles per second, and anything from 200 up gives
 		// the maximum of 13.
-		bossRunner.BossLevelData.Select (bld => bld.LikesToCompleteStage / (long)settings.BossLevelDurationSeconds) 
-			.Select (opponentLPS => BigDouble.Min ((double)1, (BigDouble)0.005f * opponentLPS).ToFloat())
+		bossRunner.BossLevelData.Select (bld => bld.LikesToCompleteStage / settings.BossLevelDurationSeconds) 
+			.Select (opponentLPS => BigDouble.Min (1, GameSettings.LIKESTREAM_PARTICLE_EMISSION_COEFFICIENT * opponentLPS).ToFloat())
 			.Subscribe (emissionFactor => {
 				var emission = BossStream.emission;
 				emission.rateOverTime = 1.0f + emissionFactor * 12.0f;

@@ -47,14 +47,14 @@ public class BossRunner : IInitializable {
 
         // A save that resumes on a boss stage (a multiple of 20) gets a normal-difficulty boss,
         // since the next-boss stream below only targets levels beyond the current one.
-        if (levelRunner.CurrentData.Value.Level % 20 == 0) {
+        if (levelRunner.CurrentData.Value.Level % GameSettings.BOSS_LEVEL_INTERVAL == 0) {
             LevelBosses[(int)levelRunner.CurrentData.Value.Level] = socialPlatformService.GetNextBossByDifficulty(BossDifficulty.normal);
         }
 
         // Next multiple of 20 strictly above the level: level 37 gives 40, and level 40 gives 60,
         // not 40.
         var nextBossLevel = levelRunner.CurrentData
-            .Select(cd => cd.Level - (cd.Level % 20) + 20)
+            .Select(cd => cd.Level - (cd.Level % GameSettings.BOSS_LEVEL_INTERVAL) + GameSettings.BOSS_LEVEL_INTERVAL)
             .Distinct();
 
         NextBossLevelData = nextBossLevel
@@ -66,7 +66,7 @@ public class BossRunner : IInitializable {
 
         // --- When we get to the boss level, set our target
         levelRunner.CurrentData
-            .Select(cd => levelRunner.StageActivated.Where(a => a).Select(cd2 => cd)).Switch()
+            .Select(cd => levelRunner.StageActivated.Where(a => a).Select(_ => cd)).Switch()
             .Subscribe(cd => BossTimer.Value = cd.Type == LevelType.boss ? settings.BossLevelDurationSeconds : 0f)
             .AddTo(root);
 
@@ -143,7 +143,7 @@ public class BossRunner : IInitializable {
                 player.LifeTimeBossesBeat.Value++;
                 // At most six avatars are kept for prestige; wins beyond that still count in
                 // LifeTimeBossesBeat.
-                if (player.PrestigeBosses.Count < 6) {
+                if (player.PrestigeBosses.Count < Avatar.MaxPrestigeBosses) {
                     player.PrestigeBosses.Add(CurrentBossAvatar.Value);
                 }
                 CurrentBossAvatar.Value = null;
@@ -168,10 +168,10 @@ public class BossRunner : IInitializable {
 
         // Difficulty uses the earnings rate at the moment the next boss level becomes known, not
         // when the boss starts.
-        BossDifficulty diff = getBossDifficulty(ld.LikesToCompleteStage, game.TotalEarningsPerSecond.Value);
-        PublicPlayerData asset = socialPlatformService.GetNextBossByDifficulty(diff);
+        BossDifficulty difficulty = getBossDifficulty(ld.LikesToCompleteStage, game.TotalEarningsPerSecond.Value);
+        PublicPlayerData boss = socialPlatformService.GetNextBossByDifficulty(difficulty);
 
-        LevelBosses[next_boss_level] = asset;
+        LevelBosses[next_boss_level] = boss;
     }
 
     private IObservable<BigDouble> collectsDuringBoss() {

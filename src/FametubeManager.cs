@@ -380,14 +380,14 @@ public class FametubeManager : MonoBehaviour
 
         // Re-checks every minute, with StartWith firing one check right away. Without the interval
         // the field would stay locked after the cooldown ends until the timestamp changed again.
-        var m_nextlastNameChange = Observable.Interval(TimeSpan.FromMinutes(1))
+        var lastNameChange = Observable.Interval(TimeSpan.FromMinutes(1))
             .StartWith(1)
             .CombineLatest(player.LastNameChangeTimestamp, (_, last) => last);
 
         // Renaming is allowed only once strictly more than RenameAvatarCooldownMinutes have passed
         // since the last change. For example, with a cooldown of 1440 minutes and a change made
         // 1439 minutes ago, the field stays non-interactable.
-        m_nextlastNameChange.Select(last => timeService.NowTicks() - last >
+        lastNameChange.Select(last => timeService.NowTicks() - last >
                                             TimeSpan.TicksPerMinute * settings.RenameAvatarCooldownMinutes)
             .Subscribe(canRename => FameTubeAccountName.interactable = canRename)
             .AddTo(this);
@@ -552,8 +552,7 @@ public class FametubeManager : MonoBehaviour
 
     public void RenameAccount()
     {
-        // The length limit here is a literal 3, not Avatar.MinDisplayName.
-        if(string.IsNullOrEmpty(FameTubeAccountName.text) || FameTubeAccountName.text.Length < 3)
+        if(string.IsNullOrEmpty(FameTubeAccountName.text) || FameTubeAccountName.text.Length < Avatar.MinDisplayName)
         {
             uiState.Notifications.OnNext(new NotificationBanner(loc.Text("CODE.Fametube.AccountNameTooShort")));
             FameTubeAccountName.text = player.Avatar.DisplayName.Value;

@@ -106,7 +106,7 @@ public class LevelManager : MonoBehaviour {
         // Rounds down to the first level of the block of twenty that contains the current level.
         // Example: level 47 gives 47 - 7 + 1 = 41, and level 40 gives 41, so a level that is a
         // multiple of twenty starts the next block.
-        long firstLevel = currentLevel - currentLevel % 20 + 1;
+        long firstLevel = currentLevel - currentLevel % GameSettings.BOSS_LEVEL_INTERVAL + 1;
         LevelData firstLevelData = levelRunner.LevelDatas.Data(firstLevel);
         // The timeline is rebuilt only when the previous level was a boss and the level went up,
         // so moving between normal stages inside a block keeps the existing items. StartWith
@@ -159,7 +159,7 @@ public class LevelManager : MonoBehaviour {
 		// Below 999999 likes the value is floored to six places so DistinctUntilChanged can drop
 		// tiny changes. Larger values pass through as they are.
 		player.PrestigeLikes
-			  .Select(pl => pl <= 999999 ? (BigDouble)(long)pl.Floor(6).ToInt() : pl)
+			  .Select(pl => pl <= 999999 ? (BigDouble)pl.Floor(6).ToInt() : pl)
 			  .DistinctUntilChanged()
 			  .CombineLatest(levelRunner.CurrentData, (_, ld) => (player.BufferedLikes.Value / ld.LikesToCompleteStage).ToFloat())
 			  .Where(_ => levelRunner.StageActivated.Value)
@@ -186,7 +186,7 @@ public class LevelManager : MonoBehaviour {
 
         // Whatever level is passed in, the timeline always starts from the first level of its
         // block of twenty.
-        long firstLevel = ld.Level - ld.Level % 20 + 1;
+        long firstLevel = ld.Level - ld.Level % GameSettings.BOSS_LEVEL_INTERVAL + 1;
         ld = levelRunner.LevelDatas.Data(firstLevel);
 
         // Nineteen stage items are built. After the loop, ld has moved one level further, to the
@@ -226,15 +226,15 @@ public class LevelManager : MonoBehaviour {
     }
 
 	void SetBossItemTexture(GameObject item, LevelData ld) {
-		var pp = bossRunner.LevelBosses[ld.Level];
+		var boss = bossRunner.LevelBosses[ld.Level];
 
 		// The boss shown in the timeline also becomes the player's next boss and the current boss
 		// avatar.
-		player.NextBoss = pp;
-		var bossTier = instantiator.Instantiate("FameTiers/FameTier_" + pp.leaderboardTier.ToString());
-		bossInitManager.SetupTierImages(pp.leaderboardTier, followersLeaderboardService.CurrentLeaderboardTier.Value.Id);
-		var bossTexture = RenderAvatarToTexture(pp.avatar);
-		item.GetComponent<BossLevelItem>().SetupBossLevelItem(ld, bossTexture, player, levelRunner, bossTier, pp.avatar.DisplayName.Value);
+		player.NextBoss = boss;
+		var bossTier = instantiator.Instantiate("FameTiers/FameTier_" + boss.leaderboardTier.ToString());
+		bossInitManager.SetupTierImages(boss.leaderboardTier, followersLeaderboardService.CurrentLeaderboardTier.Value.Id);
+		var bossTexture = RenderAvatarToTexture(boss.avatar);
+		item.GetComponent<BossLevelItem>().SetupBossLevelItem(ld, bossTexture, player, levelRunner, bossTier, boss.avatar.DisplayName.Value);
 		item.SetActive(true);
 
 		if (!tut.InitialTutorialComplete.Value) {
@@ -245,10 +245,10 @@ public class LevelManager : MonoBehaviour {
 			var mat = new Material(image.material);
 			mat.SetTexture("_MainTex", bossTexture);
 			image.material = mat;
-			TimelineTutorialBossName.text = pp.avatar.DisplayName.Value;
+			TimelineTutorialBossName.text = boss.avatar.DisplayName.Value;
 		}
 
-		bossRunner.CurrentBossAvatar.Value = pp.avatar;
+		bossRunner.CurrentBossAvatar.Value = boss.avatar;
     }
 
     void InstantiateComment() {
@@ -298,7 +298,7 @@ public class LevelManager : MonoBehaviour {
     void HandleNormalStageComplete(BigDouble coins, IncomeType it) {
         // A boss completion shows at most 30 coins and a normal stage at most 10. Fewer are shown
         // when the reward is smaller, for example a reward of 4 emits 4.
-        int textureCoinCount = BigDouble.Min((BigDouble)(long)(it == IncomeType.BossCompleted ? 30 : 10), coins).ToInt();
+        int textureCoinCount = BigDouble.Min((BigDouble)(it == IncomeType.BossCompleted ? 30 : 10), coins).ToInt();
 
         StageFinishedCoinParticles.Emit(textureCoinCount);
     }
@@ -312,7 +312,7 @@ public class LevelManager : MonoBehaviour {
 			var emission = LikeStreamParticles.emission;
             emission.rateOverTime = 0.0f;
         }).AddTo(this);
-		game.TotalEarningsPerSecond.Where(eps => eps > 0).Select(eps => BigDouble.Min(1.0f, 0.005f * eps).ToFloat()).Subscribe(emissionFactor => {
+		game.TotalEarningsPerSecond.Where(eps => eps > 0).Select(eps => BigDouble.Min(1.0f, GameSettings.LIKESTREAM_PARTICLE_EMISSION_COEFFICIENT * eps).ToFloat()).Subscribe(emissionFactor => {
 			var emission = LikeStreamParticles.emission;
 
             // The rate goes from 1 to 13 particles per second. It reaches its maximum at 200
@@ -337,7 +337,7 @@ public class LevelManager : MonoBehaviour {
     	    LikeStreamParticles.Emit(1);
         }).AddTo(this);
 		// With no income, each visible change in likes emits a single particle instead.
-		player.PrestigeLikes.Where(pl => game.TotalEarningsPerSecond.Value == 0).Select(pl => pl <= 999999 ? (BigDouble)(long)pl.Floor(6).ToInt() : pl)
+		player.PrestigeLikes.Where(pl => game.TotalEarningsPerSecond.Value == 0).Select(pl => pl <= 999999 ? (BigDouble)pl.Floor(6).ToInt() : pl)
 							.DistinctUntilChanged()
 							.Subscribe(_ => {
 							  LikeStreamParticles.Emit(1);

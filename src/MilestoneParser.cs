@@ -12,7 +12,7 @@ public class MilestoneParser {
     /// </summary>
     public Dictionary<int, CycledMilestone> parseMilestones () {
         Dictionary<int, CycledMilestone> result = new Dictionary<int, CycledMilestone> ();
-        for (int c = 1; c <= 8; c++) {
+        for (int c = 1; c <= Economies.SlotAmount; c++) {
 			var initialMilestones = parseInitialMilestones("initial_milestones", c);
 			// The cycle starts at the last initial level, so that level appears twice: once from
 			// the table, once as the first cycled entry.

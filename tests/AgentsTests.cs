@@ -17,7 +17,7 @@ public class AgentsTests
 
     static T Now<T>(IObservable<T> s) { T v = default; s.Subscribe(x => v = x).Dispose(); return v; }
 
-    // Likes a second of one level of the slot, with the boosts other jobs own (cat, clothes).
+    // Likes a second of one level of the slot, with the boosts of the cat and the clothes.
     static double PerLevel(SlotEconomyRunner r) => r.Economy.initialProfit.ToDouble() / r.Economy.initialTime
         * GameHost.Resolve<CatAdRunner>().CatProfitMultiplier.Value * GameHost.Resolve<ClothStarsService>().TotalLikeboostMultiplier.Value;
 

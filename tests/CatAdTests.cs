@@ -80,15 +80,15 @@ public class CatAdTests
     }
 
     [Theory]
-    [InlineData(3 * 3600f, 2 * 3600f, new[] { 0f, 5400f, 7200f, 0f, 0f, 0f })]
-    [InlineData(0f, 20 * 3600f, new[] { 0f, 21600f, 28800f, 36000f, 43200f, 57600f })]
+    [InlineData(3 * Hour, 2 * Hour, new[] { 0f, 5400f, 7200f, 0f, 0f, 0f })]
+    [InlineData(0f, 20 * Hour, new[] { 0f, 21600f, 28800f, 36000f, 43200f, 57600f })]
     public void CatProfitContributionsWeighEachLevelsSeconds(float timer, float away, float[] expected)
     {
         Assert.Equal(expected, new CatAdRunner().GetCatProfitContributionsPerLevel(timer, away));
     }
 
     [Theory]
-    [InlineData(3 * 3600f, 7200L, 7200f, 12600.0)]
+    [InlineData(3 * Hour, 7200L, 7200f, 12600.0)]
     [InlineData(0f, 600L, 1000f, 1300.0)]
     public void IdleProfitsPayCatSecondsByTheirLevel(float catTimerNow, long secsWithCat, float away, double baseSeconds)
     {
@@ -107,13 +107,13 @@ public class CatAdTests
     {
         var player = StartWithAnAgent();
         var settings = GameHost.Resolve<GameSettings>();
-        double likes = Eps() * 3600 * settings.IdleCoinMultiplier;
+        double likes = Eps() * Hour * settings.IdleCoinMultiplier;
         double coins = likes * settings.CoinsPerLike;
         BigDouble coins0 = player.Coins.Value, likes0 = player.PrestigeLikes.Value;
         GameObject popup = WelcomeBackPopup();
         Assert.False(popup.activeSelf);
 
-        Away(player, 3600);
+        Away(player, Hour);
 
         Assert.True(popup.activeSelf);
         Assert.Equal(coins, (player.Coins.Value - coins0).ToDouble(), 3);

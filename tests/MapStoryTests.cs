@@ -15,7 +15,7 @@ public class MapStoryTests
 
     // The clip an avatar under the AvatarManager plays now (null for none).
     static string Clip(string avatar) => GameHost.Find<AvatarManager>().GetComponentsInChildren<SkeletonAnimation>(true)
-        .Single(s => s.name.StartsWith(avatar)).AnimationState.GetCurrent(0)?.Animation.Name;
+        .Single(s => s.name.StartsWith(avatar)).AnimationState.GetCurrent(AvatarAnimationController.TRACK)?.Animation.Name;
 
     [Fact]
     public void ChoosingALocationStartsTheRideCooldown()
